@@ -1477,7 +1477,7 @@ namespace FileDetector
                 {
                     WriteToLog(true, "filedetector started late than the vellatro file.", "", false);
                     WriteToLog(true, "we will not process old files.deleting it..." + ConfigSettings.DownloadPathSettings + "/" + file, "", false);
-                    permanentDeleteOrRecycleBin(false, ConfigSettings.DownloadPathSettings + '/' + file);  //deleting old downloaded
+                    permanentDeleteOrRecycleBin(false, ConfigSettings.DownloadPathSettings + '/' + file.Name);  //deleting old downloaded
 
                 }
             }
@@ -1539,10 +1539,10 @@ namespace FileDetector
                     // .<WEB_APP_NAME>. A name that fails is only logged as a trace entry.
                     if (Regex.IsMatch(downloadedFile.ToString(), @"(" + base64MatchPattern + @")_([0-9]{3})_([0-9]{2})_(([0-9]{9})_([0-9]{8})|([0-9]{9}_([0-9]{8})\S+))(\.)(" + ConfigSettings.WEB_APP_NAMESettings + ")$"))
                     {
-                        string[] type = downloadedFile.ToString().Split('_');
+                        string[] type = downloadedFile.Name.Split('_');
                         // A file named like the package plus .part in the download folder marks an
                         // unfinished download, and the package is not handed on in this pass.
-                        int recheckZZ = (Directory.GetFiles(ConfigSettings.DownloadPathSettings, (downloadedFile + ".part")).Length);
+                        int recheckZZ = (Directory.GetFiles(ConfigSettings.DownloadPathSettings, (downloadedFile.Name + ".part")).Length);
                         if (recheckZZ == 0)
                         {
                             // The minimum is in bytes, because it is compared with
@@ -1563,7 +1563,7 @@ namespace FileDetector
                                 if (secondlengthOfFile <= firstlengthOfFile)
                                 {
                                    
-                                    string filenameWithoutPath = downloadedFile.ToString();
+                                    string filenameWithoutPath = downloadedFile.Name;
                                     WriteToLog(true, "filenameWithoutPath:" + filenameWithoutPath.ToString(), "", false);
                                     string DownloadPathCombined = Path.Combine(ConfigSettings.DownloadPathSettings, filenameWithoutPath);
                                     WriteToLog(true, "entering isProcessAlways", "", false);
@@ -1573,7 +1573,7 @@ namespace FileDetector
                                     // with a lower sub version. So the B marker and callUnzipExe
                                     // below are reached only for the same main version with an
                                     // equal or higher sub version.
-                                    checkFileVersion(ConfigSettings.WEB_APP_NAMESettings, Defaults.currentExeVersion, ref previouslyProcessedSubVersion, Defaults.expectedSubVersion, ConfigSettings.LanguageSettings, downloadedFile.ToString(), downloadedFile.ToString(), ConfigSettings.DownloadLinkSettings, ConfigSettings.DownloadPathSettings, ConfigSettings.DelayInMillisecondsSettings);
+                                    checkFileVersion(ConfigSettings.WEB_APP_NAMESettings, Defaults.currentExeVersion, ref previouslyProcessedSubVersion, Defaults.expectedSubVersion, ConfigSettings.LanguageSettings, downloadedFile.Name, downloadedFile.Name, ConfigSettings.DownloadLinkSettings, ConfigSettings.DownloadPathSettings, ConfigSettings.DelayInMillisecondsSettings);
                                     bool done = false;
                                     if (type[0] == "B")
                                     {

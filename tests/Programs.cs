@@ -1,0 +1,182 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using Xunit;
+
+namespace Webapp.Tests
+{
+    /// <summary>
+    /// A temporary copy of the output folder (bin/ at the root), in which the programs run under
+    /// Mono with MONO_IOMAP=all, from that folder, as the README starts them.
+    /// </summary>
+    public sealed class Programs : IDisposable
+    {
+        public readonly string Folder;
+
+        public Programs()
+        {
+            string root = AppDomain.CurrentDomain.BaseDirectory;
+            while (!File.Exists(System.IO.Path.Combine(root, "Webapp.sln")))
+            {
+                root = System.IO.Path.GetDirectoryName(root.TrimEnd('/'));
+            }
+            Folder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "webapp-" + Guid.NewGuid().ToString("N"));
+            Copy(System.IO.Path.Combine(root, "bin"), Folder);
+            File.Delete(Path("log.txt"));
+            File.Delete(Path("printed.txt"));
+        }
+
+        private static void Copy(string from, string to)
+        {
+            Directory.CreateDirectory(to);
+            foreach (string file in Directory.GetFiles(from))
+            {
+                File.Copy(file, System.IO.Path.Combine(to, System.IO.Path.GetFileName(file)));
+            }
+            foreach (string dir in Directory.GetDirectories(from).Where(d => System.IO.Path.GetFileName(d) != "LAN" && System.IO.Path.GetFileName(d) != "Downloads"))
+            {
+                Copy(dir, System.IO.Path.Combine(to, System.IO.Path.GetFileName(dir)));
+            }
+            Directory.CreateDirectory(System.IO.Path.Combine(to, "LAN"));
+            Directory.CreateDirectory(System.IO.Path.Combine(to, "Downloads"));
+        }
+
+        /// <summary>A path below the copy, written with forward slashes.</summary>
+        public string Path(params string[] parts)
+        {
+            return System.IO.Path.Combine(new[] { Folder }.Concat(parts).ToArray());
+        }
+
+        public string Log
+        {
+            get { return File.Exists(Path("log.txt")) ? File.ReadAllText(Path("log.txt")) : ""; }
+        }
+
+        /// <summary>The 13 settings of config.txt as the main program hands them to its helpers.</summary>
+        public string Settings
+        {
+            get { return string.Join(",", File.ReadAllLines(Path("config.txt")).Select(line => line.Split('\t')[1].Replace("\"", ""))); }
+        }
+
+        /// <summary>Replaces the value of one line of config.txt.</summary>
+        public void SetConfig(string label, string value)
+        {
+            string[] lines = File.ReadAllLines(Path("config.txt"));
+            int index = Array.FindIndex(lines, line => line.StartsWith(label + "\t"));
+            lines[index] = label + "\t\"" + value + "\"";
+            File.WriteAllLines(Path("config.txt"), lines);
+        }
+
+        public Process Start(string program, params string[] args)
+        {
+            var start = new ProcessStartInfo("mono", program + " " + string.Join(" ", args.Select(a => "\"" + a + "\"")))
+            {
+                WorkingDirectory = Folder,
+                UseShellExecute = false,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true
+            };
+            start.EnvironmentVariables["MONO_IOMAP"] = "all";
+            Process process = Process.Start(start);
+            process.OutputDataReceived += (s, e) => { };
+            process.ErrorDataReceived += (s, e) => { };
+            process.BeginOutputReadLine();
+            process.BeginErrorReadLine();
+            return process;
+        }
+
+        /// <summary>Starts a helper as 009_UnzipWebappFile starts it, on TestExtract___Temp&lt;n&gt;.</summary>
+        public Process StartHelper(string program, string n)
+        {
+            return Start(program, "TestExtract___Temp", n, Settings, "True");
+        }
+
+        /// <summary>Runs a program to its end, pressing OK on each message box it shows.</summary>
+        public void Run(string program, params string[] args)
+        {
+            Process process = Start(program, args);
+            Assert.True(WaitForExit(process, 60), program + " did not end");
+        }
+
+        public static bool WaitForExit(Process process, int seconds)
+        {
+            DateTime end = DateTime.Now.AddSeconds(seconds);
+            while (!process.WaitForExit(700))
+            {
+                if (DateTime.Now > end)
+                {
+                    End(process);
+                    return false;
+                }
+                PressOk();
+            }
+            return true;
+        }
+
+        /// <summary>Presses Return on the display, which closes a shown message box.</summary>
+        public static void PressOk()
+        {
+            using (Process key = Process.Start(new ProcessStartInfo("xdotool", "key Return") { UseShellExecute = false, RedirectStandardError = true }))
+            {
+                key.WaitForExit();
+            }
+        }
+
+        public static void End(Process process)
+        {
+            try
+            {
+                process.Kill();
+                process.WaitForExit();
+            }
+            catch (InvalidOperationException)
+            {
+            }
+        }
+
+        /// <summary>Waits until the condition holds, at most the given seconds.</summary>
+        public static bool WaitFor(Func<bool> condition, int seconds = 30)
+        {
+            DateTime end = DateTime.Now.AddSeconds(seconds);
+            while (!condition())
+            {
+                if (DateTime.Now > end)
+                {
+                    return false;
+                }
+                Thread.Sleep(200);
+            }
+            return true;
+        }
+
+        /// <summary>Writes a zip file holding the given entries (name, text).</summary>
+        public static void Zip(string file, params string[] entries)
+        {
+            using (ZipArchive zip = ZipFile.Open(file, ZipArchiveMode.Create))
+            {
+                for (int i = 0; i < entries.Length; i += 2)
+                {
+                    using (var writer = new StreamWriter(zip.CreateEntry(entries[i]).Open(), new UTF8Encoding(false)))
+                    {
+                        writer.Write(entries[i + 1]);
+                    }
+                }
+            }
+        }
+
+        public void Dispose()
+        {
+            try
+            {
+                Directory.Delete(Folder, true);
+            }
+            catch (IOException)
+            {
+            }
+        }
+    }
+}
