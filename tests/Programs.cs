@@ -7,6 +7,9 @@ using System.Text;
 using System.Threading;
 using Xunit;
 
+// The programs' message boxes share one display, and OK is pressed there by key: one test at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Webapp.Tests
 {
     /// <summary>
@@ -28,6 +31,10 @@ namespace Webapp.Tests
             Copy(System.IO.Path.Combine(root, "bin"), Folder);
             File.Delete(Path("log.txt"));
             File.Delete(Path("printed.txt"));
+            foreach (string vpd in Directory.GetFiles(Path("Sumex", "XmlManagers", "generalInvoiceRequestManager"), "*.vpd"))
+            {
+                File.Delete(vpd);
+            }
         }
 
         private static void Copy(string from, string to)
@@ -51,6 +58,9 @@ namespace Webapp.Tests
             return System.IO.Path.Combine(new[] { Folder }.Concat(parts).ToArray());
         }
 
+        /// <summary>What the last started program wrote to its console.</summary>
+        public readonly StringBuilder Output = new StringBuilder();
+
         public string Log
         {
             get { return File.Exists(Path("log.txt")) ? File.ReadAllText(Path("log.txt")) : ""; }
@@ -65,15 +75,38 @@ namespace Webapp.Tests
         /// <summary>Replaces the value of one line of config.txt.</summary>
         public void SetConfig(string label, string value)
         {
+            SetConfigLine(label, label + "\t\"" + value + "\"");
+        }
+
+        /// <summary>Replaces the line of config.txt that holds the label.</summary>
+        public void SetConfigLine(string label, string newLine)
+        {
             string[] lines = File.ReadAllLines(Path("config.txt"));
             int index = Array.FindIndex(lines, line => line.StartsWith(label + "\t"));
-            lines[index] = label + "\t\"" + value + "\"";
+            lines[index] = newLine;
             File.WriteAllLines(Path("config.txt"), lines);
+        }
+
+        public bool OutputContains(string text)
+        {
+            lock (Output)
+            {
+                return Output.ToString().Contains(text);
+            }
+        }
+
+        /// <summary>Runs a command of this machine (chmod, kill) to its end.</summary>
+        public static void Shell(string command, string args)
+        {
+            using (Process process = Process.Start(new ProcessStartInfo(command, args) { UseShellExecute = false }))
+            {
+                process.WaitForExit();
+            }
         }
 
         public Process Start(string program, params string[] args)
         {
-            var start = new ProcessStartInfo("mono", program + " " + string.Join(" ", args.Select(a => "\"" + a + "\"")))
+            var start = new ProcessStartInfo("mono", "\"" + Path(program) + "\" " + string.Join(" ", args.Select(a => "\"" + a + "\"")))
             {
                 WorkingDirectory = Folder,
                 UseShellExecute = false,
@@ -82,8 +115,8 @@ namespace Webapp.Tests
             };
             start.EnvironmentVariables["MONO_IOMAP"] = "all";
             Process process = Process.Start(start);
-            process.OutputDataReceived += (s, e) => { };
-            process.ErrorDataReceived += (s, e) => { };
+            process.OutputDataReceived += (s, e) => { lock (Output) { Output.AppendLine(e.Data); } };
+            process.ErrorDataReceived += (s, e) => { lock (Output) { Output.AppendLine(e.Data); } };
             process.BeginOutputReadLine();
             process.BeginErrorReadLine();
             return process;
@@ -120,10 +153,7 @@ namespace Webapp.Tests
         /// <summary>Presses Return on the display, which closes a shown message box.</summary>
         public static void PressOk()
         {
-            using (Process key = Process.Start(new ProcessStartInfo("xdotool", "key Return") { UseShellExecute = false, RedirectStandardError = true }))
-            {
-                key.WaitForExit();
-            }
+            Shell("xdotool", "key Return");
         }
 
         public static void End(Process process)
@@ -168,8 +198,17 @@ namespace Webapp.Tests
             }
         }
 
+        /// <summary>A GDTProcessing.bat in &lt;LAN&gt;\GDT that notes each file it is run for in ran.txt.</summary>
+        public void AddGdtScript()
+        {
+            Directory.CreateDirectory(Path("LAN", "GDT"));
+            File.WriteAllText(Path("LAN", "GDT", "GDTProcessing.bat"), "#!/bin/sh\necho \"$1\" >> \"$(dirname \"$0\")/ran.txt\"\n");
+            Shell("chmod", "+x " + Path("LAN", "GDT", "GDTProcessing.bat"));
+        }
+
         public void Dispose()
         {
+            Shell("pkill", "-f " + Folder);
             try
             {
                 Directory.Delete(Folder, true);

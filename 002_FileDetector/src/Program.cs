@@ -755,7 +755,7 @@ namespace FileDetector
                                 WriteToLog(false, "userInput:" + ConfigSettings.configSettingsValues[lineNumber], "", true);
                                 WriteToLog(false, "lineNumber:" + lineNumber, "", true);
                                 WriteToLog(false, "configSettingsList[lineNumber]:" + configSettingsList[lineNumber], "", true);
-                                errormsg = getConfigValidationErrorMessage(ConfigSettings.LanguageSettings, "B", messageVariant, ConfigSettings.configFile[lineNumber].Split('\t')[0], configSetting, lineNumber);
+                                errormsg = getConfigValidationErrorMessage(ConfigSettings.LanguageSettings, "B", messageVariant, ConfigSettings.configSettingsValues[lineNumber], configSetting, lineNumber);
                                 WriteToLog(false, errormsg, "", true);
                                 MessageBox.Show(errormsg);
                                 Environment.Exit(0);
