@@ -115,10 +115,20 @@ namespace Webapp.Tests
             };
             start.EnvironmentVariables["MONO_IOMAP"] = "all";
             Process process = Process.Start(start);
-            process.OutputDataReceived += (s, e) => { lock (Output) { Output.AppendLine(e.Data); } };
-            process.ErrorDataReceived += (s, e) => { lock (Output) { Output.AppendLine(e.Data); } };
-            process.BeginOutputReadLine();
-            process.BeginErrorReadLine();
+            foreach (StreamReader stream in new[] { process.StandardOutput, process.StandardError })
+            {
+                new Thread(() =>
+                {
+                    int c;
+                    while ((c = stream.Read()) >= 0)
+                    {
+                        lock (Output)
+                        {
+                            Output.Append((char)c);
+                        }
+                    }
+                }) { IsBackground = true }.Start();
+            }
             return process;
         }
 
