@@ -201,12 +201,12 @@ namespace IncrementalBackup
 
             foreach (System.IO.DirectoryInfo dir in lDirs)
             {
-                String folderPath = Application.StartupPath + "\\" +  local_client_extract + "\\" + dir;
+                String folderPath = Application.StartupPath + "\\" +  local_client_extract + "\\" + dir.Name;
 
-                String destinationFolder = config.LANServerSettings + @"\" + dir;
+                String destinationFolder = config.LANServerSettings + @"\" + dir.Name;
                 // This is "<share>\<folder>\_". It is the only subfolder ever created for a
                 // patient, however many nested folders the source contains.
-                String destinationFolderWithCounter = config.LANServerSettings + @"\" + dir.ToString() + @"\_";
+                String destinationFolderWithCounter = config.LANServerSettings + @"\" + dir.Name + @"\_";
 
 
                 String calendarFolder = config.LANServerSettings + @"\Calendar";
@@ -217,7 +217,7 @@ namespace IncrementalBackup
                 // Splitting on underscores and expecting exactly four parts means a patient folder
                 // has the form a_b_c_d. For example, "12_X_Y_Z" becomes four parts, while "12_X_Y"
                 // gives three and is skipped.
-                String[] pinfo = Convert.ToString(dir).Split('_');
+                String[] pinfo = dir.Name.Split('_');
 
                 if (dir.Name == "Calendar")
                 {
@@ -531,7 +531,7 @@ namespace IncrementalBackup
                 if (dir.Name != "Calendar")
                 {
 
-                    String[] pinfo = Convert.ToString(dir).Split('_');
+                    String[] pinfo = dir.Name.Split('_');
                     if (pinfo.Length == 4)
                     {
                         //reformat the file name
