@@ -294,8 +294,7 @@ namespace LocalMSWord
                             WriteToLog(true, "print(): DIR and : " + patientFolderNameFromTheZipFile, userID, config);
                             // PatientsDirectoryPath must keep its trailing backslash. "SYSTEM"
                             // plus the number and the letter file names are appended to it by
-                            // plain concatenation. The Replace in the numbering loop below also
-                            // relies on it matching the start of the paths returned by GetFiles.
+                            // plain concatenation.
                             PatientsDirectoryPath = config.LANServerSettings + "\\" + patientFolderNameFromTheZipFile + "\\";
                             if (!Directory.Exists(FullpathFirstPartPatientFolderAndNameFromTheZipFile))
                             {
@@ -693,17 +692,15 @@ namespace LocalMSWord
                                     imageTexts = imageTexts + (templateLocation.Replace(startTagOfWhatToBeRemoved + "CameraImageName" + endTagOfWhatToBeRemoved, nameBefore + ".png"));
                                     tableStartCellOneText = tableStartCellOneText + (templateToBeForwarded.Replace(startTagOfWhatToBeRemoved + "CameraRelationshipID" + endTagOfWhatToBeRemoved, tempTemplateRelationshipId));
 
-                                    WriteToLog(true, "print(): Moving : " + fileFromExtracted.Split('\\')[0] + "\\" + (CommandToMSWord[countFilledColumns][editedCompleted]) + " to " + SYSTEM_FOLDER_TEMP + "\\word\\media\\" + nameBefore + ".png", userID, config);
-                                    // The photo is expected next to the job file. The source
-                                    // folder is the first backslash-separated part of the job file
-                                    // path, so this only matches when the job path has a single
-                                    // folder level. The file is moved unchanged and only gets the
+                                    WriteToLog(true, "print(): Moving : " + Path.GetDirectoryName(Path.GetFullPath(fileFromExtracted)) + "\\" + (CommandToMSWord[countFilledColumns][editedCompleted]) + " to " + SYSTEM_FOLDER_TEMP + "\\word\\media\\" + nameBefore + ".png", userID, config);
+                                    // The photo is expected next to the job file, in the job
+                                    // file's folder. The file is moved unchanged and only gets the
                                     // .png name. After the move it is no longer in the job folder.
-                                    var cameraSourcePath = PathInsideFolder(fileFromExtracted.Split('\\')[0] + "\\", fileFromExtracted.Split('\\')[
-                                        0] + "\\" + (CommandToMSWord[countFilledColumns][editedCompleted]));
+                                    var cameraSourcePath = PathInsideFolder(Path.GetDirectoryName(Path.GetFullPath(fileFromExtracted)) + "\\", Path.GetDirectoryName(Path.GetFullPath(fileFromExtracted))
+                                        + "\\" + (CommandToMSWord[countFilledColumns][editedCompleted]));
                                     var cameraTargetPath = PathInsideFolder(SYSTEM_FOLDER_TEMP + "\\word\\media", SYSTEM_FOLDER_TEMP + "\\word\\media\\" + nameBefore + ".png");
                                     File.Move(cameraSourcePath, cameraTargetPath);
-                                    WriteToLog(true, "print(): DONE Moving : " + fileFromExtracted.Split('\\')[0] + "\\" + (CommandToMSWord[countFilledColumns][editedCompleted]) + " to " + SYSTEM_FOLDER_TEMP + "\\word\\media\\" + nameBefore + ".png", userID, config);
+                                    WriteToLog(true, "print(): DONE Moving : " + Path.GetDirectoryName(Path.GetFullPath(fileFromExtracted)) + "\\" + (CommandToMSWord[countFilledColumns][editedCompleted]) + " to " + SYSTEM_FOLDER_TEMP + "\\word\\media\\" + nameBefore + ".png", userID, config);
                                 }
                                 countFilledColumns++;
                             }
@@ -1007,7 +1004,7 @@ namespace LocalMSWord
 
                         foreach (var file in allFiles)
                         {
-                            fourtyFiveCharCounter = file.Replace(PatientsDirectoryPath + CommandToMSWord[0][1] + "_", "");
+                            fourtyFiveCharCounter = Path.GetFileName(file).Substring(CommandToMSWord[0][1].Length + 1);
                             fourtyFiveCharCounter = fourtyFiveCharCounter.Substring(0, 3);
                             int.TryParse(fourtyFiveCharCounter, out tempIntCounter);
                             maxValue = Math.Max(maxValue, tempIntCounter);
