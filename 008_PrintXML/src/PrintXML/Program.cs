@@ -259,13 +259,13 @@ namespace PrintXML
 
         /// <summary>
         /// Looks at every XML in the extract folder and keeps the result of the last one
-        /// enumerated, so a batch counts as a preview only if that file's name holds PRINTPREVIEW.
+        /// in name order, so a batch counts as a preview only if that file's name holds PRINTPREVIEW.
         /// With no files the value passed in is returned unchanged. The inputfile argument is
         /// overwritten locally and never reaches the caller.
         /// </summary>
         public static YesNoType checkBillForPrintPreview(string[] inputfile, String pathDirectory, String secondrandomNumber, ref YesNoType PrintPreview) {
             var tempDir = Application.StartupPath + "\\TestExtract___Temp" + secondrandomNumber;
-            string[] countXMLFilesInLANServer = Directory.GetFiles(@tempDir, "*.xml");
+            string[] countXMLFilesInLANServer = Directory.GetFiles(@tempDir, "*.xml").OrderBy(name => name, StringComparer.OrdinalIgnoreCase).ToArray();
             foreach (var sFile in countXMLFilesInLANServer)
             {
                 //Process all file names one at a time.
