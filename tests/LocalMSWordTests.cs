@@ -21,15 +21,10 @@ namespace Webapp.Tests
             }.Concat(more).ToArray());
         }
 
-        private static void Job(Programs programs, string job)
+        private static void RunJob(Programs programs, string job)
         {
             Directory.CreateDirectory(programs.Path("TestExtract___Temp4821"));
             File.WriteAllText(programs.Path("TestExtract___Temp4821", "job.Webapp"), job);
-        }
-
-        private static void RunJob(Programs programs, string job)
-        {
-            Job(programs, job);
             Assert.True(Programs.WaitForExit(programs.StartHelper("Webapp_W.exe", "4821"), 60));
         }
 
@@ -84,12 +79,11 @@ namespace Webapp.Tests
                 Template(programs, "CAMERA", "<w:p>%CameraTemplate%</w:p>", "word/media/logo.png", "logo");
                 File.WriteAllText(programs.Path("LAN", "CAMERA_ONE_IMAGE.xml"), "<w:r><w:drawing r:embed=\"%CameraRelationshipID%\"/></w:r>");
                 File.WriteAllText(programs.Path("LAN", "CAMERA_ONE_IMAGE_RELATIONSHIP.xml"), "<Relationship Id=\"%CameraRelationshipID%\" Target=\"media/%CameraImageName%\"/>");
-                Job(programs, string.Format(Header, "CAMERA") + "MCameraFileName\tphoto1.jpg\r\n");
+                Directory.CreateDirectory(programs.Path("TestExtract___Temp4821"));
                 File.WriteAllText(programs.Path("TestExtract___Temp4821", "photo1.jpg"), "the photo");
 
-                RunJob(programs, File.ReadAllText(programs.Path("TestExtract___Temp4821", "job.Webapp")));
+                RunJob(programs, string.Format(Header, "CAMERA") + "MCameraFileName\tphoto1.jpg\r\n");
 
-                Assert.True(File.Exists(programs.Path("LAN", "12345_Muster_Hans", "CAMERA_001.docx")), programs.Log);
                 Assert.Equal("the photo", Entry(programs, "CAMERA_001.docx", "word/media/photo1.png"));
                 Assert.Contains("<Relationship Id=\"rIdphoto1\" Target=\"media/photo1.png\"/>", Entry(programs, "CAMERA_001.docx", "word/_rels/document.xml.rels"));
                 Assert.Contains("<w:drawing r:embed=\"rIdphoto1\"/>", Entry(programs, "CAMERA_001.docx", "word/document.xml"));

@@ -19,7 +19,7 @@ namespace Webapp.Tests
                 Directory.CreateDirectory(programs.Path("TestExtract___Temp87654321"));
                 File.WriteAllText(programs.Path("TestExtract___Temp87654321", "F.Webapp"), "FolderName\t12345_NewName\r\n");
 
-                Programs.WaitForExit(programs.StartHelper("Webapp_F.exe", "87654321"), 30);
+                Assert.True(Programs.WaitForExit(programs.StartHelper("Webapp_F.exe", "87654321"), 30));
 
                 Assert.Equal(new[] { programs.Path("LAN", "12345_NewName") }, Directory.GetDirectories(programs.Path("LAN")));
             }

@@ -13,7 +13,7 @@ namespace GENERALINVOICEREQUESTMANAGER450Lib
 {
     public class GeneralInvoiceRequestManager
     {
-        public const string PrintRecordFile = "printed.txt";
+        private const string PrintRecordFile = "printed.txt";
 
         public GeneralInvoiceRequest GeneralInvoiceRequest { get; private set; }
 
