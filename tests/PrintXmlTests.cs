@@ -38,10 +38,14 @@ namespace Webapp.Tests
         {
             using (var programs = new Programs())
             {
-                WriteBill(programs, "B_TG_BM0_1_7601001302112_R1001_Q_PRINTPREVIEW", "210000000003139471430009017", "120.00");
-                WriteBill(programs, "B_TP_BM0_1_7601001302112_R1002_Q_PRINTPREVIEW", "210000000003139471430009025", "80.50");
+                string package = "B_010_03_123456789_44445555_1.Webapp";
+                string tg = Bill("", "copy=\"0\" storno=\"0\"", "Garant", "210000000003139471430009017", "120.00");
+                string tp = Bill("", "copy=\"0\" storno=\"0\"", "Garant", "210000000003139471430009025", "80.50");
+                Programs.Zip(programs.Path("Downloads", package), "B_TG_BM0_1_7601001302112_R1001_Q_PRINTPREVIEW.xml", tg, "B_TP_BM0_1_7601001302112_R1002_Q_PRINTPREVIEW.xml", tp);
+                File.WriteAllText(programs.Path("Downloads", ZFile), "");
 
-                Assert.True(Programs.WaitForExit(programs.StartHelper("Webapp_B.exe", "7"), 60));
+                programs.Run("Webapp_U.exe", programs.Path("Downloads", package), package, programs.Settings, "True");
+                Assert.True(Programs.WaitFor(() => !Directory.Exists(programs.Path("TestExtract___Temp44445555")), 60));
 
                 Assert.Equal(new[]
                 {
@@ -50,7 +54,6 @@ namespace Webapp.Tests
                 }, File.ReadAllLines(programs.Path("printed.txt")).Select(line => line.Substring(line.IndexOf('\t') + 1)).OrderBy(line => line));
                 Assert.False(File.Exists(programs.Path("Downloads", ZFile)));
                 Assert.Equal(new[] { "R1001", "R1002" }, Directory.GetFiles(programs.Path("LAN", "PrintedBills")).Select(file => Path.GetFileName(file).Split('_')[0]).OrderBy(name => name));
-                Assert.False(Directory.Exists(programs.Path("TestExtract___Temp7")));
             }
         }
 

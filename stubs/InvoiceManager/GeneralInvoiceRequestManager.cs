@@ -7,6 +7,7 @@ using System;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Windows.Forms;
 using System.Xml;
 
 namespace GENERALINVOICEREQUESTMANAGER450Lib
@@ -58,7 +59,7 @@ namespace GENERALINVOICEREQUESTMANAGER450Lib
                 "reference=" + bill.ReferenceNumber,
                 "amount=" + bill.Amount,
                 "title=" + DetailTitle(bstrTemplate));
-            File.AppendAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, PrintRecordFile), record + Environment.NewLine);
+            File.AppendAllText(Path.Combine(Application.StartupPath, PrintRecordFile), record + Environment.NewLine);
             ppIResult = new GeneralInvoiceResult(bill.Copy());
             return true;
         }
@@ -69,7 +70,7 @@ namespace GENERALINVOICEREQUESTMANAGER450Lib
         /// </summary>
         private static string DetailTitle(string template)
         {
-            string config = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "config.txt");
+            string config = Path.Combine(Application.StartupPath, "config.txt");
             if (template != "detail()" || !File.Exists(config))
             {
                 return "";
