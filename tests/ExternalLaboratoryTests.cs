@@ -12,6 +12,7 @@ namespace Webapp.Tests
             using (var programs = new Programs())
             {
                 programs.AddGdtScript();
+                File.WriteAllText(programs.Path("LAN", "GDT", "A.GDT"), "8000 an earlier a");
                 Directory.CreateDirectory(programs.Path("TestExtract___Temp87654321"));
                 File.WriteAllText(programs.Path("TestExtract___Temp87654321", "A.GDT"), "8000 a");
                 File.WriteAllText(programs.Path("TestExtract___Temp87654321", "B.GDT"), "8000 b");

@@ -82,6 +82,53 @@ namespace Webapp.Tests
             }
         }
 
+        /// <summary>
+        /// A package is handed on once its download is done, also when a pass before skipped it
+        /// for its .part file, and also without the sixth name field; an L package does not end the watch.
+        /// </summary>
+        [Fact]
+        public void APackageSkippedInOnePassOrNamedWithoutItsSixthFieldIsHandedOnLater()
+        {
+            using (var programs = new Programs())
+            {
+                programs.AddGdtScript();
+                DropLabPackage(programs, "E_010_03_123456789_11111111.Webapp", "SHORT.GDT");
+                Process detector = StartWatching(programs);
+                try
+                {
+                    Assert.True(Programs.WaitFor(() => File.Exists(programs.Path("LAN", "GDT", "SHORT.GDT"))), programs.Log);
+                    File.WriteAllText(programs.Path("Downloads", "E_010_03_123456789_87654321_5.Webapp.part"), "");
+                    DropLabPackage(programs, "E_010_03_123456789_87654321_5.Webapp", "LAB1.GDT");
+                    System.Threading.Thread.Sleep(1500);
+                    File.Delete(programs.Path("Downloads", "E_010_03_123456789_87654321_5.Webapp.part"));
+
+                    Assert.True(Programs.WaitFor(() => File.Exists(programs.Path("LAN", "GDT", "LAB1.GDT"))), programs.Log);
+
+                    Programs.Zip(programs.Path("Downloads", "L_010_03_123456789_22222222_5.Webapp"), "lag.txt", "");
+                    Assert.True(Programs.WaitFor(() => programs.Log.Contains("L_22222222")), programs.Log);
+                    Assert.False(detector.HasExited);
+                }
+                finally
+                {
+                    Programs.End(detector);
+                }
+            }
+        }
+
+        [Fact]
+        public void AMissingHelperIsReportedAndEndsTheProgram()
+        {
+            using (var programs = new Programs())
+            {
+                File.Delete(programs.Path("Webapp_G.exe"));
+
+                programs.Run("Webapp.exe");
+
+                Assert.Contains("Webapp_G.exe is missing", programs.Log);
+                Assert.False(programs.OutputContains("Version: 010.03"));
+            }
+        }
+
         [Theory]
         [InlineData("DelayInMilliseconds", "DelayInMilliseconds\t\"20000\"", "The value of line 6 of the config.txt is 20000.")]
         [InlineData("LogFile", "LogFile\t\"true\"", "The value of line 5 of the config.txt is true.")]

@@ -31,6 +31,8 @@ namespace Webapp.Tests
                     "TestExtract___Temp1/Calendar/2024-01-05.html",
                     "TestExtract___Temp1/Accounting/2024.csv",
                     "TestExtract___Temp1/extras/logo.png",
+                    "TestExtract___Temp1/33333_Keller_Max_1980/notes.txt",
+                    "TestExtract___Temp1/33333_Keller_Max_1980/photos/x.jpg",
                     "LAN/22222_Meyer_Anna_1975/_/old.txt");
 
                 programs.Run("Webapp_G.exe", "TestExtract___Temp", "1", programs.Settings, "True");
@@ -40,6 +42,8 @@ namespace Webapp.Tests
                     "LAN/22222_Meier_Anna_1975/_/T_22222_20240105",
                     "LAN/22222_Meier_Anna_1975/_/logo.png",
                     "LAN/22222_Meier_Anna_1975/_/old.txt",
+                    "LAN/33333_Keller_Max_1980/notes.txt",
+                    "LAN/33333_Keller_Max_1980/photos/x.jpg",
                     "LAN/Accounting/2024.csv",
                     "LAN/Calendar/2024-01-05.html"
                 }, Share(programs));

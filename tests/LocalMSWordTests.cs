@@ -42,14 +42,14 @@ namespace Webapp.Tests
         {
             using (var programs = new Programs())
             {
-                Template(programs, "LETTER", "<w:p><w:r><w:t>Dear %</w:t></w:r><w:r><w:t>PatientName%</w:t></w:r></w:p>");
+                Template(programs, "LETTER", "<w:p><w:r><w:t>100% for you. Dear %</w:t></w:r><w:r><w:t>PatientName%</w:t></w:r></w:p>");
 
                 RunJob(programs, string.Format(Header, "LETTER") + "PatientName\tHans Muster\r\n");
                 RunJob(programs, string.Format(Header, "LETTER") + "PatientName\tHans Muster-Meier\r\n");
 
                 Assert.Equal(new[] { "LETTER_001.docx", "LETTER_002.docx" }, Directory.GetFiles(programs.Path("LAN", "12345_Muster_Hans")).Select(Path.GetFileName).OrderBy(name => name));
-                Assert.Contains("<w:r><w:t>Dear Hans Muster</w:t></w:r></w:p>", Entry(programs, "LETTER_001.docx", "word/document.xml"));
-                Assert.Contains("<w:t>Dear Hans Muster-Meier</w:t>", Entry(programs, "LETTER_002.docx", "word/document.xml"));
+                Assert.Contains("<w:t>100% for you. Dear Hans Muster</w:t></w:r></w:p>", Entry(programs, "LETTER_001.docx", "word/document.xml"));
+                Assert.Contains("Dear Hans Muster-Meier</w:t>", Entry(programs, "LETTER_002.docx", "word/document.xml"));
             }
         }
 

@@ -1,3 +1,4 @@
+using System.Diagnostics;
 using System.IO;
 using Xunit;
 
@@ -22,6 +23,24 @@ namespace Webapp.Tests
                 Assert.True(Programs.WaitForExit(programs.StartHelper("Webapp_F.exe", "87654321"), 30));
 
                 Assert.Equal(new[] { programs.Path("LAN", "12345_NewName") }, Directory.GetDirectories(programs.Path("LAN")));
+                Assert.False(File.Exists(programs.Path("TestExtract___Temp87654321", "F.Webapp")));
+            }
+        }
+
+        [Fact]
+        public void WarnsOfASecondFolderThatTheRenameLeaves()
+        {
+            using (var programs = new Programs())
+            {
+                Directory.CreateDirectory(programs.Path("LAN", "12345_OldName"));
+                Directory.CreateDirectory(programs.Path("LAN", "12345_Other"));
+                Directory.CreateDirectory(programs.Path("TestExtract___Temp87654321"));
+                File.WriteAllText(programs.Path("TestExtract___Temp87654321", "F.Webapp"), "FolderName\t12345_NewName\r\n");
+
+                Process f = programs.StartHelper("Webapp_F.exe", "87654321");
+
+                Assert.True(Programs.WaitFor(() => Programs.Shell("xdotool", "search --name ^Prompt$") == 0), programs.Log);
+                Assert.True(Programs.WaitForExit(f, 30));
             }
         }
     }

@@ -95,12 +95,13 @@ namespace Webapp.Tests
             }
         }
 
-        /// <summary>Runs a command of this machine (chmod, kill) to its end.</summary>
-        public static void Shell(string command, string args)
+        /// <summary>Runs a command of this machine (chmod, kill) to its end and gives its exit code.</summary>
+        public static int Shell(string command, string args)
         {
-            using (Process process = Process.Start(new ProcessStartInfo(command, args) { UseShellExecute = false }))
+            using (Process process = Process.Start(new ProcessStartInfo(command, args) { UseShellExecute = false, RedirectStandardOutput = true }))
             {
                 process.WaitForExit();
+                return process.ExitCode;
             }
         }
 

@@ -105,18 +105,23 @@ namespace ExternalLaboratory
                 {
                     try
                     {
-                        // Retries until the append succeeds, for example while another process has
-                        // the log open. If the write never succeeds, this loops forever.
+                        // Retries while the append fails, for example while another process has
+                        // the log open.
                         File.AppendAllText(errorFilePath, "\r\n" + writeThis + " no. of tries:" + RetryCounter);
 
                         retryOnError = true;
                     }
                     catch
                     {
-                        // The counter stops at Int32.MaxValue so it cannot overflow while the loop
-                        // keeps retrying.
-                        if (RetryCounter < Int32.MaxValue)
+                        // Gives up after 10 tries, 10 ms apart, so a log file that stays locked or
+                        // unwritable does not hang the program.
+                        if (RetryCounter < 10)
+                        {
                             RetryCounter++;
+                            System.Threading.Thread.Sleep(10);
+                        }
+                        else
+                            retryOnError = true;
                     }
                 } while (!retryOnError);
             }
@@ -166,8 +171,10 @@ namespace ExternalLaboratory
                     string gdt_bat= Path.Combine(gdt_path, "GDTProcessing.bat");
                     try
                     {
-                        // File.Move throws if a file with the same name is already there. The
-                        // script still runs on that existing file.
+                        // File.Move throws if a file with the same name is already there, so an
+                        // older file of that name, whose script has run, is replaced by the new one.
+                        if (File.Exists(gdt_filename))
+                            File.Delete(gdt_filename);
                         File.Move(gdt, gdt_filename);
                     }
                     catch (Exception ex)
@@ -185,8 +192,9 @@ namespace ExternalLaboratory
                         p.StartInfo.Arguments = "\"" + gdt_filename + "\"";
                         p.StartInfo.CreateNoWindow = true;
                         // The process is not awaited, so scripts for several files may run at the
-                        // same time.
+                        // same time. Dispose releases only this program's handle to it.
                         p.Start();
+                        p.Dispose();
                     }
                     else
                     {

@@ -864,7 +864,10 @@ namespace FileDetector
                         }
                         catch (Exception e)
                         {
-                            WriteToLog(false, e.ToString(), "", true);
+                            // Logged only when another program has created log.txt meanwhile;
+                            // otherwise the call would come back here without end.
+                            if (File.Exists(Path.Combine(Application.StartupPath, "log.txt")))
+                                WriteToLog(false, e.ToString(), "", true);
                             System.Windows.Forms.MessageBox.Show("Creating log.txt Failed." + e.ToString());
                         }
                     }
@@ -872,9 +875,9 @@ namespace FileDetector
                     int logRetryAttempts = 0;
                     string logMessage = (Convert.ToString(currentDateTime) + Defaults.filedetectorVersion + "      " + Type + message);
                     string logRetryAttemptsLog = "";
-                    // Retries the append with no limit until it succeeds. From the second try on,
+                    // Retries a failed append up to 10 times, 10 ms apart, so a log file that stays
+                    // locked or unwritable does not hang the program. From the second try on,
                     // the entry carries a note; the fourth try appends " (retrying to log #3)".
-                    // The counter stops at int.MaxValue, so it cannot overflow.
                     do
                     {
                         try
@@ -886,11 +889,14 @@ namespace FileDetector
                         }
                         catch
                         {
-                            if (logRetryAttempts < int.MaxValue)
+                            if (logRetryAttempts < 10)
                             {
                                 logRetryAttempts++;
                                 logRetryAttemptsLog = " (retrying to log #" + logRetryAttempts + ")";
+                                Thread.Sleep(10);
                             }
+                            else
+                                logged = true;
                         }
                     }
                     while (!logged);
@@ -1041,7 +1047,8 @@ namespace FileDetector
             Dictionary["B"] = os_B;
             Dictionary["E"] = os_E;
             Dictionary["G"] = os_G;
-            return Dictionary[type];
+            // A type without an entry (L) has no minimum.
+            return Dictionary.ContainsKey(type) ? Dictionary[type] : 0;
         }
         /// <summary>
         /// Works only in the exe folder, not the download folder. It removes every folder whose
@@ -1358,6 +1365,7 @@ namespace FileDetector
         public static void checkConfigFileSettings()
         {
             validateConfigSettings();
+            checkExeFiles();
             WebAppFileChecker(ConfigSettings.configFile);
 
         }
@@ -1471,8 +1479,9 @@ namespace FileDetector
             foreach (var file in files) //exclude old files
             {
                 // Reads the sixth underscore-separated field of the name without extension; for
-                // W_012_03_123456789_87654321_0 it is "0". The name must carry that sixth field.
-                string millsecOfFileDownloaded = Path.GetFileNameWithoutExtension(file.ToString()).Split('_')[5];
+                // W_012_03_123456789_87654321_0 it is "0". A name without that sixth field gives
+                // null and is kept.
+                string millsecOfFileDownloaded = Path.GetFileNameWithoutExtension(file.ToString()).Split('_').ElementAtOrDefault(5);
                 if (millsecOfFileDownloaded == "0") //a file that has been downloaded before the filedetector has been started has the milliseconds identifier "0", so we can delete it right away.
                 {
                     WriteToLog(true, "filedetector started late than the vellatro file.", "", false);
@@ -1555,7 +1564,8 @@ namespace FileDetector
                             if (firstlengthOfFile >= minimumFileSize)
                             {
                                 Thread.Sleep(131);
-                               
+                                // Length is cached by FileInfo; Refresh reads the size again.
+                                downloadedFile.Refresh();
                                 Int64 secondlengthOfFile = downloadedFile.Length;
 
                                 WriteToLog(true, "filesize:" + firstlengthOfFile, "", false);
@@ -1609,6 +1619,7 @@ namespace FileDetector
                                     if (done)
                                     {
                                         callUnzipExe(ConfigSettings.WEB_APP_NAMESettings, filenameWithoutPath, DownloadPathCombined);
+                                        blacklistedFiles = blacklistedFiles.Concat(new[] { downloadedFile }).ToArray();
 
                                         Thread.Sleep(100);
                                     }
@@ -1621,10 +1632,9 @@ namespace FileDetector
                         WriteToLog(true, "does not match the regex pattern. here, we do nothing:" + downloadedFile.ToString(), "", false);
                     }
 
-                    // The seen list is replaced by this pass's whole candidate list, not just the
-                    // files handed on. Files skipped for size, for a .part sibling or for failing
-                    // the name regex are therefore filtered out on the next pass as well.
-                    blacklistedFiles = files_;
+                    // Only the files handed on are added to the seen list above. Files skipped for
+                    // size, for a .part sibling or for failing the name regex are looked at again
+                    // on the next pass.
                 }
 
                 Thread.Sleep(100);
@@ -1906,13 +1916,14 @@ namespace FileDetector
                 WriteToLog(true, " ConfigSettings.configFilename is existing...", "", false);
                 string generalMessage = "";
                 // Registered only at this point, so an exception escaping getEnvironmentDetails
-                // above is not covered. From here on, any uncaught exception is logged and the
-                // process exits with code 0.
+                // above is not covered. From here on, any uncaught exception is logged, shown in
+                // a translated message, and the process exits with code 0.
                 AppDomain.CurrentDomain.UnhandledException += (sender, arg) =>
                 {
                     WriteToLog(false, ("Unhandled exception: " + arg.ExceptionObject), "", true);
                     if (respectConfigSettings) { generalMessage = TranslatedString(ConfigSettings.LanguageSettings, "ERROR: Sorry, something went wrong with the click you just made - or did you just log in from the main PC and the automatic backup didn't work ? - Please try again.", "FEHLER: Entschuldigung, etwas ging schief mit dem Klick, den Sie gerade gemacht haben - oder haben Sie soeben vom Haupt-PC aus eingeloggt, und der automatische Backup ging nicht ? - Bitte versuchen Sie es nochmals.", "ERREUR : Désolé, quelque chose a mal tourné avec le clic que vous venez de faire - ou vous venez de vous connecter depuis le PC principal et la sauvegarde automatique n'a pas fonctionné ? - Veuillez réessayer.", "ERRORE: Scusa, qualcosa è andato storto con il clic che hai appena fatto - o hai semplicemente effettuato l'accesso dal PC principale e il backup automatico non ha funzionato? - Per favore, riprovaci di nuovo.", "ОШИБКА: Простите, что-то пошло не так с кликом, который вы только что сделали, или вы просто вошли с главного компьютера и автоматическое резервное копирование не сработало? - Пожалуйста, попробуйте еще раз."); }
                     else { generalMessage = TranslatedString(ConfigSettings.LanguageSettings, "ERROR: Sorry, something went wrong with the click you just made. Did you just make some changes with your printer? Or did you transferred into another office? - Please try again.", "FEHLER: Entschuldigung, etwas ging schief mit dem Klick, den Sie gerade gemacht haben - oder haben Sie soeben vom Haupt-PC aus eingeloggt, und der automatische Backup ging nicht ? - Bitte versuchen Sie es nochmals.", "ERREUR : Désolé, quelque chose a mal tourné avec le clic que vous venez de faire - ou vous venez de vous connecter depuis le PC principal et la sauvegarde automatique n'a pas fonctionné ? - Veuillez réessayer.", "ERRORE: Scusa, qualcosa è andato storto con il clic che hai appena fatto - o hai semplicemente effettuato l'accesso dal PC principale e il backup automatico non ha funzionato? - Per favore, riprovaci di nuovo.", "ОШИБКА: Простите, что-то пошло не так с кликом, который вы только что сделали, или вы просто вошли с главного компьютера и автоматическое резервное копирование не сработало? - Пожалуйста, попробуйте еще раз."); }
+                    System.Windows.Forms.MessageBox.Show(generalMessage);
                     Environment.Exit(0);
                 };
                 WriteToLog(true, "START", "", false);
@@ -1928,10 +1939,9 @@ namespace FileDetector
                     Environment.Exit(0);
                 }
             
-                // checkConfigFileSettings ends in the watch loop of WebAppFileChecker, which does
-                // not return normally.
+                // checkConfigFileSettings checks the helper programs and ends in the watch loop
+                // of WebAppFileChecker, which does not return normally.
                 checkConfigFileSettings();
-                checkExeFiles();
             }
             else
             {

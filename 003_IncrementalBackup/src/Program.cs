@@ -139,10 +139,10 @@ namespace IncrementalBackup
                     }
                     catch (IOException ioe)
                     {
-                        // This recursive call goes back through the same create path. If creation
-                        // keeps failing with IOException, each call recurses again until the stack
-                        // overflows.
-                        WriteToLog(false, "Creating log.txt Failed. " + ioe, "", config);
+                        // Logged only when another program has created log.txt meanwhile;
+                        // otherwise the call would come back here without end.
+                        if (File.Exists(Path.Combine(Application.StartupPath, @"log.txt")))
+                            WriteToLog(false, "Creating log.txt Failed. " + ioe, "", config);
                     }
 
                 }
@@ -152,9 +152,9 @@ namespace IncrementalBackup
                 // "V024" is fixed in every log line. Change it here if the version marker needs to
                 // change.
                 String content = Convert.ToString(dt) + " INCR V024       " + typeS + message;
-                // The loop retries until the append succeeds and has no limit. A locked or
-                // unwritable log file therefore blocks the caller forever. The try count is only
-                // written into the line that finally succeeds.
+                // The loop retries a failed append up to 10 times, 10 ms apart, so a locked or
+                // unwritable log file does not block the caller. The try count is only written
+                // into the line that finally succeeds.
                 do
                 {
                     try
@@ -164,9 +164,12 @@ namespace IncrementalBackup
                     }
                     catch
                     {
-                        // The check against int.MaxValue keeps the counter from overflowing during
-                        // an endless retry.
-                        if (tries < int.MaxValue) tries++;
+                        if (tries < 10)
+                        {
+                            tries++;
+                            System.Threading.Thread.Sleep(10);
+                        }
+                        else written = true;
                     }
 
                 } while (written == false);
@@ -204,9 +207,6 @@ namespace IncrementalBackup
                 String folderPath = Application.StartupPath + "\\" +  local_client_extract + "\\" + dir.Name;
 
                 String destinationFolder = config.LANServerSettings + @"\" + dir.Name;
-                // This is "<share>\<folder>\_". It is the only subfolder ever created for a
-                // patient, however many nested folders the source contains.
-                String destinationFolderWithCounter = config.LANServerSettings + @"\" + dir.Name + @"\_";
 
 
                 String calendarFolder = config.LANServerSettings + @"\Calendar";
@@ -295,14 +295,13 @@ namespace IncrementalBackup
                     try
                     {
 
-                        // The CreateDirectory call runs only when the source has at least one
-                        // subfolder. A patient folder with files only and no subfolder gets no "_"
-                        // folder. Then any file copy into a missing folder throws, and the
-                        // IOException handler below logs it.
+                        // The patient folder and each of its subfolders are created on the share, so
+                        // that every file below has a folder to be copied into.
+                        Directory.CreateDirectory(destinationFolder);
                         foreach (string dirPath in Directory.GetDirectories(folderPath, "*.*", SearchOption.AllDirectories))
                         {
                             // *** CREATE NECESSARY FOLDERS INSIDE PATIENT FOLDER *** 
-                            Directory.CreateDirectory(destinationFolderWithCounter);
+                            Directory.CreateDirectory(dirPath.Replace(folderPath, destinationFolder));
 
                         }
 

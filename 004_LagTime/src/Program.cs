@@ -77,8 +77,8 @@ namespace LagTime
                 // text, so the file never ends with a line break. The format is "dd-MM-yyyy
                 // HH:mm:ss.fffff MAIN V066 >--message (no. of tries:N)".
                 string writeThis = Convert.ToString(timestamp) + " MAIN V066       " + toprint + message;
-                // Keeps retrying until the append succeeds, with no delay between attempts, so a
-                // file that stays locked keeps this loop spinning.
+                // Retries a failed append up to 10 times, 10 ms apart, so a file that stays
+                // locked or unwritable does not hang the program.
                 do
                 {
                     try
@@ -88,10 +88,14 @@ namespace LagTime
                     }
                     catch
                     {
-                        // The counter stops at int.MaxValue so it never overflows.
-                        if (try_cnt < int.MaxValue)
+                        if (try_cnt < 10)
                         {
                             try_cnt++;
+                            Thread.Sleep(10);
+                        }
+                        else
+                        {
+                            stop = true;
                         }
                     }
                 } while (stop == false);

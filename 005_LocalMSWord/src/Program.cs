@@ -60,12 +60,17 @@ namespace LocalMSWord
                     }
                     catch
                     {
-                        // Stops incrementing at int.MaxValue so the counter cannot overflow. The
-                        // retrying itself continues.
-                        if (counter < int.MaxValue)
+                        // Gives up after 10 tries, 10 ms apart, so a log file that stays locked or
+                        // unwritable does not hang the program.
+                        if (counter < 10)
                         {
                             counter++;
                             retryMessage = " (retrying to log #" + counter + ")";
+                            Thread.Sleep(10);
+                        }
+                        else
+                        {
+                            writtenSucceeded = true;
                         }
                     }
 
@@ -168,7 +173,7 @@ namespace LocalMSWord
             string startTagOfWhatToBeRemoved = "%";
             string endTagOfWhatToBeRemoved = "%";
             string webappFileToBeProcessed = fileFromExtracted;
-            string partTopreserve = @"(([^" + startTagOfWhatToBeRemoved + @"]+)|.*?)";
+            string partTopreserve = @"(([^" + startTagOfWhatToBeRemoved + @"]+)|)";
 
             #region Enqueueing configuration information
             WriteToLog(true, "LAN_SERVER_PATH:" + config.LANServerSettings, userID, config);
@@ -237,7 +242,7 @@ namespace LocalMSWord
                     WriteToLog(false, "Printer Selection was not supplied or has an incorrect value.", userID, config);
                     Environment.Exit(0);
                 }
-                if (CommandToMSWord.Length < 5)
+                if (CommandToMSWord.Length < 6)
                 {
                     WriteToLog(false, "Patient's ID was not supplied.", userID, config);
                     Environment.Exit(0);
@@ -443,8 +448,8 @@ namespace LocalMSWord
                     {
                         WriteToLog(true, "print():  Trying to copy " + PathTemplateToBeCopied + " into " + LAN_ServerTemplateCopiedAsZip, userID, config);
                         // Overwrite is on, so a stale copy with the same name is replaced. A
-                        // failure is only logged. The following extraction then fails or reads an
-                        // old copy, and a missing document.xml later throws into the outer catch.
+                        // failure is logged and passed on to the outer catch, which tells a
+                        // template locked by another user from other errors.
                         File.Copy(PathTemplateToBeCopied, LAN_ServerTemplateCopiedAsZip, true);
                         WriteToLog(true, "print(): DONE Trying to copy " + PathTemplateToBeCopied + " into " + LAN_ServerTemplateCopiedAsZip, userID, config);
                     }
@@ -452,6 +457,7 @@ namespace LocalMSWord
                     {
                         WriteToLog(false, "print():  FAILED Copying " + PathTemplateToBeCopied + " into " + LAN_ServerTemplateCopiedAsZip, userID, config);
                         WriteToLog(false, "print():  ERROR: " + e, userID, config);
+                        throw;
                     }
                     System.Threading.Thread.Sleep(config.DelayInMillisecondsSettings);
 
@@ -609,10 +615,10 @@ namespace LocalMSWord
                     WriteToLog(true, "print(): ---->" + constructArrayOfPlaceHolders, "", config);
 
 
-                    // The pattern is a percent sign, any text, a known placeholder name, any text,
-                    // and a percent sign. partTopreserve holds two groups. This makes group 1 the
-                    // opening "%", group 4 the name, and group 7 the closing "%", which is what
-                    // "$1$4$7" below relies on.
+                    // The pattern is a percent sign, any text without a percent sign, a known
+                    // placeholder name, any such text, and a percent sign. partTopreserve holds two
+                    // groups. This makes group 1 the opening "%", group 4 the name, and group 7 the
+                    // closing "%", which is what "$1$4$7" below relies on.
                     string rgx2 = @"(" + startTagOfWhatToBeRemoved + @")" + partTopreserve + @"(" + constructArrayOfPlaceHolders + @")" + partTopreserve + @"(" + endTagOfWhatToBeRemoved + @")";
                     int matchCountREGEX = 0;
 
@@ -1063,6 +1069,8 @@ namespace LocalMSWord
                     {
                         WriteToLog(false, "print(): ERROR zipping " + SYSTEM_FOLDER_TEMP + " into " + documentWithEditedInfoToBeSaveAsZipInsteadOfDocxRename, userID, config);
                         WriteToLog(false, "print(): ERROR zipping " + SYSTEM_FOLDER_TEMP + " into " + documentWithEditedInfoToBeSaveAsZipInsteadOfDocxRename, userID, config);
+                        // The extract folder, which holds the only filled copy, is kept.
+                        Environment.Exit(0);
                     }
                     WriteToLog(true, "print(): Making it a .docx file again:", userID, config);
                     try
@@ -1190,13 +1198,15 @@ namespace LocalMSWord
                     System.Threading.Thread.Sleep(config.DelayInMillisecondsSettings);
                     // The wait covers the printing process before a FALSE StoreDocument deletes
                     // the file. The extra delays add room for the printer to finish reading the
-                    // document.
-                    myProcess.WaitForExit();
+                    // document. Process.Start gives null when the document went to a program that
+                    // was already running; there is then no process to wait for.
+                    if (myProcess != null)
+                        myProcess.WaitForExit();
                     System.Threading.Thread.Sleep(delayTime);
                     // Only "FALSE", in any letter case, removes the document. Whether it goes to
                     // the recycle bin or is deleted permanently depends on the log setting in
                     // permanentDeleteOrRecycleBin.
-                    if (CommandToMSWord[2][1].ToUpper() == "FALSE" && myProcess.HasExited)
+                    if (CommandToMSWord[2][1].ToUpper() == "FALSE" && (myProcess == null || myProcess.HasExited))
                     {
                         WriteToLog(true, "DELETING: " + documentWithEditedInfoToBeSaveAsDocxInsteadOfZipRename2, "", config);
                         try
@@ -1229,10 +1239,11 @@ namespace LocalMSWord
                 WriteToLog(false, exc3.ToString(), "", config);
 
                 // This detects a template locked by another user by searching the exception text,
-                // which is English and includes the template path. In that case the process keeps
-                // running. readWebappFile then deletes the job file and goes on with the next one.
+                // which is English and includes the template path ("The process cannot access the
+                // file '<path>' because it is being used by another process."). In that case the
+                // process keeps running. readWebappFile then deletes the job file and goes on with the next one.
                 // All other errors clean up and exit.
-                if (exc3.ToString().Contains("used by another process " + PathTemplateToBeCopied))
+                if (exc3.ToString().Contains("'" + PathTemplateToBeCopied + "' because it is being used by another process"))
                 {
                     WriteToLog(false, "print(): used by another process " + PathTemplateToBeCopied, userID, config);
                     if (Directory.Exists(SYSTEM_FOLDER_TEMP))

@@ -109,8 +109,9 @@ namespace O
 
                 string Complete_Message = Convert.ToString(DateNow) + " " + "DEFAULT" + " V001" + "       " + TypeString + message;
 
-                // Retries until the append succeeds, so a log file held by another process delays
-                // the call rather than losing the entry. Each written line ends with the number of
+                // Retries a failed append up to 10 times, 10 ms apart, so a log file held by another
+                // process delays the call rather than losing the entry, and one that stays
+                // unwritable does not hang the program. Each written line ends with the number of
                 // failed attempts before it.
                 do
                 {
@@ -122,11 +123,14 @@ namespace O
                     }
                     catch
                     {
-                        // The cap keeps the counter from overflowing; after Int32.MaxValue
-                        // failures it stays at that value.
-                        if (TryCounter < System.Int32.MaxValue)
+                        if (TryCounter < 10)
                         {
                             TryCounter++;
+                            System.Threading.Thread.Sleep(10);
+                        }
+                        else
+                        {
+                            done = true;
                         }
 
                     }
@@ -143,15 +147,15 @@ namespace O
             {
                 string[] Lines = System.IO.File.ReadAllLines(Application.StartupPath + "\\config.txt");
                 
+                // The call to WriteToLog also checks config.txt, so a file without 13 lines ends
+                // the program with its notice before the lines below are read.
+                WriteToLog(true, "SHowing pop up message for default app", System.String.Empty);
+
                 // Line 9 holds the language code and line 7 the file extension. Both are the
                 // second tab-separated field with quotes removed.
                 string LanguageLine = Lines[8].Split(new char[] { '\t' })[1].Replace("\"", "");
 
                 string UsefileExtension = Lines[6].Split(new char[] { '\t' })[1].Replace("\"", "");
-
-                // The call to WriteToLog also checks config.txt, so a file without 13 lines ends
-                // the program before any message is shown.
-                WriteToLog(true, "SHowing pop up message for default app", System.String.Empty);
 
                 MessageBox.Show(TranslatedString(LanguageLine, "WARNING: You should not open the " + UsefileExtension + " file.\nPossibly your browser settings are wrong:\nyour browser should save the " + UsefileExtension + " files; your browser should not try to open the " + UsefileExtension + " files.\nYour browser should do this automatically; it should not ask you each time.", "WARNUNG: Sie sollten die " + UsefileExtension + "-Datei nicht öffnen\nMöglicherweise sind Ihre Browsereinstellungen falsch:\nIhr Browser sollte die " + UsefileExtension + "-Dateien speichern; Ihr Browser sollte nicht versuchen, die " + UsefileExtension + "-Dateien zu öffnen.\nIhr Browser sollte dies automatisch tun; er sollte Sie nicht jedes Mal danach fragen.", "Attention: Vous ne devez pas ouvrir le fichier " + UsefileExtension + ".\nIl est possible que les paramètres de votre navigateur soient incorrects :\nvotre navigateur doit enregistrer les fichiers " + UsefileExtension + " ; votre navigateur ne doit pas essayer d'ouvrir les fichiers " + UsefileExtension + ".\nVotre navigateur devrait le faire automatiquement ; il ne devrait pas vous le demander à chaque fois.", "Attenzione: Non si dovrebbe aprire il file " + UsefileExtension + ".\nÈ possibile che le impostazioni del browser siano sbagliate: \nil vostro browser dovrebbe salvare i file " + UsefileExtension + "; il vostro browser non dovrebbe cercare di aprire i file " + UsefileExtension + ".\nIl vostro browser dovrebbe farlo automaticamente; non dovrebbe chiederlo ogni volta.", "Предупреждение: Вы не должны открывать файл " + UsefileExtension + ".\nВозможно, настройки Вашего браузера неправильные: \nВаш браузер должен сохранить файлы " + UsefileExtension + "; Ваш браузер не должен пытаться открыть файлы " + UsefileExtension + ".\nВаш браузер должен делать это автоматически; он не должен спрашивать Вас каждый раз."));
 

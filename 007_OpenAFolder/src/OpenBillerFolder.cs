@@ -133,8 +133,8 @@ namespace OpenAFolder
                 int Attempts = 0;
                 string finalString = Convert.ToString(formattedDateTime) + " FOLDER V020       " + makerType + message;
 
-                // The loop retries until the append succeeds, with no delay between tries. If the
-                // log file stays locked, this never returns.
+                // The loop retries a failed append up to 10 times, 10 ms apart, so a log file that
+                // stays locked does not hang the program.
                 do
                 {
                     try
@@ -146,10 +146,13 @@ namespace OpenAFolder
                     }
                     catch
                     {
-                        // The guard stops the counter at int.MaxValue instead of letting it
-                        // overflow to a negative number.
-                        if (Attempts < int.MaxValue)
+                        if (Attempts < 10)
+                        {
                             Attempts++;
+                            System.Threading.Thread.Sleep(10);
+                        }
+                        else
+                            done = true;
                     }
 
                 } while (!done);
@@ -191,9 +194,9 @@ namespace OpenAFolder
             foreach (SHDocVw.InternetExplorer ie in explorerWindowsCollection)
             {
                 String filename = Path.GetFileNameWithoutExtension(ie.FullName).ToLower();
-                // The comparison is with the window's LocationName, an exact, case-sensitive
-                // string match against the path passed in.
-                if (ie.LocationName == getFilePath)   // Patient ID and Windows Explorer Open Folder name
+                // The comparison is with the window's LocationName, the folder's display name, an
+                // exact, case-sensitive string match against the folder name of the path passed in.
+                if (ie.LocationName == Path.GetFileName(getFilePath))   // Patient ID and Windows Explorer Open Folder name
                 {
                     ie.Quit();
                 }
@@ -209,7 +212,7 @@ namespace OpenAFolder
                 {
                     Process.Start(startInfo);
                 }
-                catch (IOException e)
+                catch (Exception e)
                 {
                     WriteToLog(false, "Folder Not Opened", patientID, config);
                     WriteToLog(false, Convert.ToString(e), patientID, config);
@@ -332,11 +335,8 @@ namespace OpenAFolder
                     try
                     {
                         Directory.Move(dir, Path.Combine(config.LANServerSettings, firstLine[1]));
-                        // A successful rename resets the count, so the duplicate warning only
-                        // fires when at least two matches follow the last successful rename. With
-                        // three matches where only the first renames, the count ends at 2 and the
-                        // warning shows.
-                        FolderwithsamePatientID = 0;
+                        // A renamed folder still counts, so a second match, which the rename
+                        // leaves beside it, shows the duplicate warning.
                         electedPath = Path.Combine(config.LANServerSettings, firstLine[1]);
                         WriteToLog(true, "Moving....", "", config);
                     }

@@ -232,9 +232,10 @@ namespace UnzipWebappFile
                     }
                     catch (IOException e)
                     {
-                        // This recursive call has alwaysLog false, so it only reaches the create
-                        // step again when logging is enabled.
-                        WriteToLog(false, "Creating log.txt Failed.", "", config, alwaysLog: false);
+                        // Logged only when another program has created log.txt meanwhile;
+                        // otherwise the call would come back here without end.
+                        if (File.Exists(Path.Combine(Application.StartupPath, "log.txt")))
+                            WriteToLog(false, "Creating log.txt Failed.", "", config, alwaysLog: false);
                         MessageBox.Show("Creating log.txt Failed." + e);
                     }
 
@@ -243,8 +244,8 @@ namespace UnzipWebappFile
                 int i = 0;
                 string stringToLog = Convert.ToString(NowStr) + " UNZIP V011 [" + config.ThreadNumber + "]      " + symbols + message;
                 string retrying = "";
-                // Retries until the append succeeds, with no delay. A log file that stays locked
-                // keeps this loop spinning forever.
+                // Retries a failed append up to 10 times, 10 ms apart, so a log file that stays
+                // locked does not hang the program.
                 do
                 {
                     try
@@ -254,12 +255,16 @@ namespace UnzipWebappFile
                     }
                     catch
                     {
-                        // The counter only changes the retry suffix on the line; it does not limit
-                        // the attempts.
-                        if (i < int.MaxValue) // Set to 1 if we do not want to repeat indefinitely (e.g. we do not want this fail-to-record-the-log event to constitute ana more important tempstopper.  Set to int.MaxValue to keep trying.
+                        // The counter limits the attempts and sets the retry suffix on the line.
+                        if (i < 10) // Set to 1 if we do not want to repeat (e.g. we do not want this fail-to-record-the-log event to constitute ana more important tempstopper.
                         {
                             i++;
                             retrying = " (retrying to log #" + i + ")";
+                            Thread.Sleep(10);
+                        }
+                        else
+                        {
+                            done = true;
                         }
                     }
                 }
@@ -529,9 +534,9 @@ namespace UnzipWebappFile
             }
             catch (Exception ex)
             {
-                // On a failed rename, processing still continues with newFile, which then likely
-                // does not exist.
+                // On a failed rename, the package is processed under its downloaded name.
                 WriteToLog(false, "ERROR: renaming:" + ex, "", ConfigSettingsObject,alwaysLog:true);
+                newFile = fileTo;
             }
             ProcessFile(newFile, noPathFilename, ConfigSettingsObject, respectConfigSettings);
             permanentDeleteOrRecycleBin(false, newFile, ConfigSettingsObject);

@@ -47,9 +47,9 @@ namespace PrintXML
                     File.Create(Path.Combine(Application.StartupPath, "log.txt")).Close();
                 }
                 
-                // Appending retries without limit until it succeeds, so a log file locked by
-                // another writer stalls the caller. try_num records how many attempts failed and
-                // stops counting at int.MaxValue instead of overflowing.
+                // A failed append is retried up to 10 times, 10 ms apart, so a log file locked by
+                // another writer delays the caller without hanging it. try_num records how many
+                // attempts failed.
                 bool done = false;
                 int try_num = 0;
                 var ln = Convert.ToString(dt) + " " + "PRNT V111" + "       " + Palpha + message;
@@ -62,8 +62,13 @@ namespace PrintXML
                     }
                     catch 
                     {
-                        if (try_num < int.MaxValue)
+                        if (try_num < 10)
+                        {
                             try_num++;
+                            System.Threading.Thread.Sleep(10);
+                        }
+                        else
+                            done = true;
                     }
                 }
             }
@@ -376,58 +381,61 @@ namespace PrintXML
                 String oldDocumentTitleDetail = "{DOCUMENT_TITLE_DETAIL}";
                 String newDocumentTitleDetail = "TP-Rechnung (Kopie für den Patienten)";
                 updatePatientCopyDocumentTitle(oldDocumentTitleDetail, newDocumentTitleDetail, config);
-
-                // The patient becomes the debitor, with the SSN stripped of dots used as the
-                // debitor identifier, so the copy is addressed to the patient instead of the
-                // guarantor.
-                bStatus = (GeneralInvoiceResult.GetPatient(
-                    out peSexType,
-                    out pdBirthdate,
-                    out pbstrSSN,
-                    out ppIAddress));
-                String patient_SSN_without_dots = pbstrSSN.Replace(".", "");
-                bStatus = GeneralInvoiceRequest.SetDebitor(
-                    patient_SSN_without_dots,
-                    ppIAddress);
-                // Blank participant, reference and account numbers with the patient as both
-                // addresses and payment period 0 strip the payment data from the copy.
-                bStatus = generalInvoiceRequestEx.SetEsrQR(
-                    EsrType.en9to16or27,
-                    "",
-                    "",
-                    "",
-                    ppIAddress,
-                    ppIAddress,
-                    0);
-                bStatus = generalInvoiceRequestEx.SetRequest(
-                    RoleType.enRolePhysician,
-                    PlaceType.enPlacePractice, "",
-                    YesNoType.enNo,
-                    YesNoType.enYes,
-                    "EXTIKTRANS");
-                bStatus = (GeneralInvoiceRequest.SetProcessing(
-                    YesNoType.enYes,
-                    YesNoType.enYes,
-                    getTCCodeFromFileName));
-                // ExcludeAttributes, SenderID and Timestamp carry the caller's extract number,
-                // device name and largest extract number; preview is forced off here even though
-                // the caller's PrintPreview is not used.
-                bStatus = (GeneralInvoiceRequestManager.Print(
-                    whitePaperTemplate,
-                    ExcludeAttributes,
-                    YesNoType.enNo,
-                    AddressRight,
-                    SortTimeTariff,
-                    SenderID,
-                    ref Timestamp,
-                    out GeneralInvoiceResult));
-
-                // Restores the placeholder so later bills show the template's own title; if the
-                // Print above throws, this never runs and the template keeps the patient-copy
-                // title.
-                oldDocumentTitleDetail = "TP-Rechnung (Kopie für den Patienten)";
-                newDocumentTitleDetail = "{DOCUMENT_TITLE_DETAIL}";
-                updatePatientCopyDocumentTitle(oldDocumentTitleDetail, newDocumentTitleDetail, config);
+                try
+                {
+                    // The patient becomes the debitor, with the SSN stripped of dots used as the
+                    // debitor identifier, so the copy is addressed to the patient instead of the
+                    // guarantor.
+                    bStatus = (GeneralInvoiceResult.GetPatient(
+                        out peSexType,
+                        out pdBirthdate,
+                        out pbstrSSN,
+                        out ppIAddress));
+                    String patient_SSN_without_dots = pbstrSSN.Replace(".", "");
+                    bStatus = GeneralInvoiceRequest.SetDebitor(
+                        patient_SSN_without_dots,
+                        ppIAddress);
+                    // Blank participant, reference and account numbers with the patient as both
+                    // addresses and payment period 0 strip the payment data from the copy.
+                    bStatus = generalInvoiceRequestEx.SetEsrQR(
+                        EsrType.en9to16or27,
+                        "",
+                        "",
+                        "",
+                        ppIAddress,
+                        ppIAddress,
+                        0);
+                    bStatus = generalInvoiceRequestEx.SetRequest(
+                        RoleType.enRolePhysician,
+                        PlaceType.enPlacePractice, "",
+                        YesNoType.enNo,
+                        YesNoType.enYes,
+                        "EXTIKTRANS");
+                    bStatus = (GeneralInvoiceRequest.SetProcessing(
+                        YesNoType.enYes,
+                        YesNoType.enYes,
+                        getTCCodeFromFileName));
+                    // ExcludeAttributes, SenderID and Timestamp carry the caller's extract number,
+                    // device name and largest extract number; preview is forced off here even though
+                    // the caller's PrintPreview is not used.
+                    bStatus = (GeneralInvoiceRequestManager.Print(
+                        whitePaperTemplate,
+                        ExcludeAttributes,
+                        YesNoType.enNo,
+                        AddressRight,
+                        SortTimeTariff,
+                        SenderID,
+                        ref Timestamp,
+                        out GeneralInvoiceResult));
+                }
+                finally
+                {
+                    // Restores the placeholder so later bills show the template's own title, also
+                    // when the copy fails.
+                    oldDocumentTitleDetail = "TP-Rechnung (Kopie für den Patienten)";
+                    newDocumentTitleDetail = "{DOCUMENT_TITLE_DETAIL}";
+                    updatePatientCopyDocumentTitle(oldDocumentTitleDetail, newDocumentTitleDetail, config);
+                }
 
                 WriteToLog(true, "Trying to prnt a copy of TP Bill", "", false, config);
             }
