@@ -41,9 +41,9 @@ namespace Webapp.Tests
                 }
                 try
                 {
-                    Process process = program == "Webapp_U.exe"
-                        ? programs.Start(program, programs.Path("Downloads", "G_010_03_123456789_87654321_5.Webapp"), "G_010_03_123456789_87654321_5.Webapp", programs.Settings, "True")
-                        : program.StartsWith("Webapp_") && program != "Webapp_O.exe" ? programs.StartHelper(program, "87654321") : programs.Start(program);
+                    Process process = program == "Webapp_U.exe" ? programs.Start(program, programs.Path("Downloads", "G_010_03_123456789_87654321_5.Webapp"), "G_010_03_123456789_87654321_5.Webapp", programs.Settings, "True")
+                        : program == "Webapp_O.exe" || program == "L.exe" || program == "Webapp.exe" ? programs.Start(program)
+                        : programs.StartHelper(program, "87654321");
 
                     if (shown == null)
                     {
