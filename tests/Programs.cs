@@ -133,7 +133,7 @@ namespace Webapp.Tests
             return process;
         }
 
-        /// <summary>Starts a helper as 009_UnzipWebappFile starts it, on TestExtract___Temp&lt;n&gt;.</summary>
+        /// <summary>Starts a helper as UnzipWebappFile starts it, on TestExtract___Temp&lt;n&gt;.</summary>
         public Process StartHelper(string program, string n)
         {
             return Start(program, "TestExtract___Temp", n, Settings, "True");

@@ -1,5 +1,5 @@
 /*
- * Stand-in for the two functions of Windows' Kernel32 that Webapp.exe (002_FileDetector) calls
+ * Stand-in for the two functions of Windows' Kernel32 that Webapp.exe (FileDetector) calls
  * through DllImport. Built into libKernel32.so (and libkernel32.so) beside Webapp.exe.
  *
  * SetConsoleCtrlHandler: the registered handlers are called, on a thread of their own, when the
