@@ -131,15 +131,15 @@ namespace ExternalLaboratory
         {
             // Needs at least four arguments. args[2] is the settings string, and args[3] must
             // parse as a bool or Convert throws.
-            string extractAppName = args[0];
+            string extractFolderPrefix = args[0];
             string extractedDirName = args[1];
             // The source folder is the startup folder plus "TestExtract___Temp" plus the name
             // passed in args[1].
             string directoryOrigin = Application.StartupPath + @"\TestExtract___Temp" + extractedDirName;
-            string disabledScanX = args[2];
-            bool IsDisabledScanX = Convert.ToBoolean(args[3]);
+            string configData = args[2];
+            bool respectConfigSettings = Convert.ToBoolean(args[3]);
 
-            ConfigSettings config = new ConfigSettings(disabledScanX);
+            ConfigSettings config = new ConfigSettings(configData);
 
             string gdt_path = Path.Combine(config.LANServerSettings + @"\GDT");
             // Files are listed before the target folder is checked. A missing source folder throws

@@ -633,8 +633,8 @@ namespace IncrementalBackup
             }
         }
         /// <summary>
-        /// The arguments are the command, the second random number, the comma-separated config
-        /// string and the sample flag. Fewer than four arguments throw IndexOutOfRangeException
+        /// The arguments are the extract folder prefix, the second random number, the comma-separated
+        /// config string and the respectConfigSettings flag. Fewer than four arguments throw IndexOutOfRangeException
         /// before anything is logged. args[3] must be "True" or "False", or Convert.ToBoolean
         /// throws.
         /// </summary>
@@ -643,12 +643,12 @@ namespace IncrementalBackup
 
             
 
-            String commandExecuted = args[0];
+            String extractFolderPrefix = args[0];
 
             String secondRandomNumber = args[1];
 
             String configData = args[2];
-            Boolean isSampleMode = Convert.ToBoolean(args[3]);
+            Boolean respectConfigSettings = Convert.ToBoolean(args[3]);
 
             // A bad config string throws here, before the unhandled-exception handler is attached,
             // so that failure is neither logged nor shown in the message box.

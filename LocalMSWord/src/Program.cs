@@ -1404,7 +1404,7 @@ namespace LocalMSWord
 
         /// <summary>
         /// Entry point. Expected arguments: 0 is the job folder prefix, 1 is a number appended to
-        /// that prefix, 2 is the config file path, and 3 must parse as a boolean. Convert.ToBoolean
+        /// that prefix, 2 is the comma-separated settings, and 3 must parse as a boolean. Convert.ToBoolean
         /// throws on any other text. Missing arguments throw IndexOutOfRangeException before the
         /// unhandled-exception handler below is attached, so such a start fails without a message
         /// box.
@@ -1414,9 +1414,9 @@ namespace LocalMSWord
             string documentFolderName = args[0];
             string secondRandomNumber = args[1];
 
-            string configPathAndFilename = args[2];
-            Boolean writeToLog = Convert.ToBoolean(args[3]);
-            ConfigSettings config = new ConfigSettings(configPathAndFilename);
+            string configData = args[2];
+            Boolean respectConfigSettings = Convert.ToBoolean(args[3]);
+            ConfigSettings config = new ConfigSettings(configData);
             WriteToLog(true, "SUCCEEDED: " + config.WEB_APP_NAMESettings + "_W.exe", "", config);
 
             string infoMessage =

@@ -225,11 +225,11 @@ namespace OpenAFolder
             // The arguments are positional. args[2] is the comma-separated config line, and
             // args[3] must parse as a Boolean, or Convert.ToBoolean throws, even though its value
             // is otherwise unused.
-            String LANServerPath = args[0];
+            String extractFolderPrefix = args[0];
             String secondRandomNumber = args[1];
             String configData = args[2];
 
-            bool logIsOn = Convert.ToBoolean(args[3]);
+            bool respectConfigSettings = Convert.ToBoolean(args[3]);
             ConfigSettings config = new ConfigSettings(configData);
 
             WriteToLog(true, "START OPEN FOLDER", "", config);
@@ -272,10 +272,10 @@ namespace OpenAFolder
             WriteToLog(true, "secondRandomNumber: " + secondRandomNumber, "", config);
 
             // Get File Paths Info wih the Patient's folder name
-            string firstFile       // Location of patient folder
-                = LANServerPath + secondRandomNumber;
-            String specialFilePath   // Special Patient folder name
-                = firstFile + "\\F." + config.WEB_APP_NAMESettings;
+            string extractFolder       // Location of the extracted package
+                = extractFolderPrefix + secondRandomNumber;
+            String specialFilePath   // The F file holding the patient folder name
+                = extractFolder + "\\F." + config.WEB_APP_NAMESettings;
             WriteToLog(true, "filepath--->" + specialFilePath, "", config);
             // The first line of the temporary file is tab-separated, and its second field is the
             // patient folder name. The part of that name before the first underscore is used as

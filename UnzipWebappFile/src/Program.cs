@@ -502,7 +502,7 @@ namespace UnzipWebappFile
         /// </summary>
         static void Main(string[] args)
         {
-            var javaFileName = args[1];
+            var packageFileName = args[1];
             var read_config = args[2];
             bool respectConfigSettings = Convert.ToBoolean(args[3]);
             ConfigSettings ConfigSettingsObject = new ConfigSettings(read_config);
@@ -515,14 +515,14 @@ namespace UnzipWebappFile
                 "INFO:  Per favore riducete a icona questo programma (questa finestra nera), ma non chiudete (quit) questo programma. Altrimenti anche la vostra amministrazione della pratica funzionerà solo in modo limitato:" + "\n*Non sareste più in grado di aprire i file dei pazienti." + "\n*Non saresti in grado di scrivere una lettera riguardante un paziente." + "\n*Non sareste più in grado di stampare un'etichetta KG." + "\n*Non sarà più possibile stampare o visualizzare una fattura sullo schermo." + "\n- Non appuntate questo programma sulla barra delle applicazioni. ",
                 "ИНФО: Пожалуйста, сверните эту программу (это черное окно)," + " но не закрывайте (не выходите из программы). В противном случае администрация вашей практики также будет работать только в ограниченном режиме:" + "\n*Вы больше не сможете открывать файлы пациентов." + "\n*Вы не сможете написать письмо, касающееся пациента." + "\n*Вы больше не сможете печатать этикетку KG." + "\n*Вы больше не сможете распечатать или отобразить счет-фактуру на экране." + "\n- Не закрепляйте эту программу на панели задач. ");
 
-            String fileFrom = Path.Combine(new string[] { ConfigSettingsObject.DownloadPathSettings + "\\" + javaFileName });
+            String fileFrom = Path.Combine(new string[] { ConfigSettingsObject.DownloadPathSettings + "\\" + packageFileName });
             // The archive name needs at least five underscore-separated parts; parts 0 and 4 form
             // the new name.
-            String[] jarParts = javaFileName.ToString().Split('_');
+            String[] packageNameParts = packageFileName.ToString().Split('_');
             String fileTo = Path.Combine(new string[] { fileFrom });
             WriteToLog(true, "SUCCEEDED: running " + ConfigSettingsObject.WEB_APP_NAMESettings + "_U.exe", "", ConfigSettingsObject);
-            string newFile = Path.Combine(ConfigSettingsObject.DownloadPathSettings, jarParts[0] + "_" + jarParts[4]);
-            String noPathFilename = jarParts[0] + "_" + jarParts[4] ;
+            string newFile = Path.Combine(ConfigSettingsObject.DownloadPathSettings, packageNameParts[0] + "_" + packageNameParts[4]);
+            String noPathFilename = packageNameParts[0] + "_" + packageNameParts[4] ;
             // File.Move throws if the target exists, so an earlier copy is removed first.
             if (File.Exists(newFile))
             {

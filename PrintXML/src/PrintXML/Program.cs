@@ -1240,21 +1240,21 @@ namespace PrintXML
             
         
         /// <summary>
-        /// Arguments: config file name, extract folder suffix, version for the config, and
-        /// "true"/"false" for local tray lookup. Fewer than four arguments or a non-boolean fourth
+        /// Arguments: extract folder prefix, extract folder suffix, the comma-separated settings, and
+        /// "true"/"false" for the configured tray lookup. Fewer than four arguments or a non-boolean fourth
         /// throws before the handler below is installed.
         /// </summary>
         static void Main(String[] args)
         {
 
             // ------- Declare global variables -------
-            string configFilename = args[0]; ;
-            string secondrandomNumber = args[1];;
-            string jallarenVer = args[2];
-            Boolean localPrint = Convert.ToBoolean(args[3]); ;
-            string prefixFile = configFilename + secondrandomNumber;
+            string extractFolderPrefix = args[0];
+            string secondrandomNumber = args[1];
+            string configData = args[2];
+            Boolean respectConfigSettings = Convert.ToBoolean(args[3]);
+            string prefixFile = extractFolderPrefix + secondrandomNumber;
             ConfigSettings config;
-            config = new ConfigSettings(jallarenVer);
+            config = new ConfigSettings(configData);
             var quitTranslated = TranslatedString(config.LanguageSettings, "INFO:  Please minimize this program (this black window), but do not close (quit) this program. Otherwise, your practice administration will also be limited: \n*You will not be able to open the patient files.\n*You would not be able to write a letter concerning a patient.\n*You would no longer be able to print a KG label.\n*You would no longer be able to print or display an invoice on the screen.\n- Do not pin this program to the taskbar. ", "HINWEIS: Bitte minimieren Sie dieses Programm (dieses schwarze Fenster), aber schliessen (beenden) Sie dieses Programm nicht. Sonst läuft auch Ihre Praxisadministration nur noch eingeschränkt:\n*Sie könnten die Patientendossiers nicht mehr öffnen.\n*Sie könnten keinen Brief betreffend eines Patienten mehr schreiben.\n*Sie könnten keine KG-Etikette mehr drucken.\n*Sie könnten keine Rechnung mehr drucken oder am Bildschirm anzeigen.\n- Heften Sie dieses Programm nicht an der Taskleiste an. ", "INFO : Veuillez minimiser ce programme (cette fenêtre noire), mais ne fermez pas (quittez) ce programme. Sinon, l'administration de votre cabinet ne fonctionnera également que de manière limitée :\n*Vous ne pourrez plus ouvrir les dossiers des patients.\n*Vous ne seriez pas en mesure d'écrire une lettre concernant un patient.\n*Vous ne pourrez plus imprimer d'étiquette KG.\n*Vous ne pourrez plus imprimer ou afficher une facture à l'écran.\n- N'épinglez pas ce programme à la barre des tâches. ", "INFO:  Per favore riducete a icona questo programma (questa finestra nera), ma non chiudete (quit) questo programma. Altrimenti anche la vostra amministrazione della pratica funzionerà solo in modo limitato:\n*Non sareste più in grado di aprire i file dei pazienti.\n*Non saresti in grado di scrivere una lettera riguardante un paziente.\n*Non sareste più in grado di stampare un'etichetta KG.\n*Non sarà più possibile stampare o visualizzare una fattura sullo schermo.\n- Non appuntate questo programma sulla barra delle applicazioni. ", "ИНФО: Пожалуйста, сверните эту программу (это черное окно), но не закрывайте (не выходите из программы). В противном случае администрация вашей практики также будет работать только в ограниченном режиме:\n*Вы больше не сможете открывать файлы пациентов.\n*Вы не сможете написать письмо, касающееся пациента.\n*Вы больше не сможете печатать этикетку KG.\n*Вы больше не сможете распечатать или отобразить счет-фактуру на экране.\n- Не закрепляйте эту программу на панели задач. ");
             Console.WriteLine(quitTranslated);
             WriteToLog(true, "DEBUG_NOT_CLOSING START BILL EXE...", "", false, config);
@@ -1272,9 +1272,9 @@ namespace PrintXML
             };
 
             WriteToLog(true, "STARTING LOCALXMLPRINT.EXE", secondrandomNumber, false, config);
-            // A version string shorter than three characters aborts before anything is printed or
+            // A settings string shorter than three characters aborts before anything is printed or
             // cleaned up, leaving the Z file and extract folder in place.
-            if (jallarenVer.Count() < 3)
+            if (configData.Count() < 3)
             {
                 WriteToLog(false, "There is a problem in the config.txt", "", false, config);
                 return;
@@ -1355,7 +1355,7 @@ namespace PrintXML
                     else
                     {
 
-                        if (localPrint == true)
+                        if (respectConfigSettings == true)
                         {
                             // The match result, which may start with "notFound", is passed as the
                             // tray; any non-empty value selects the multi-tray branch in
@@ -1378,8 +1378,8 @@ namespace PrintXML
             // so the caller is always released.
             deleteZFile(config);
             WriteToLog(true, "DEBUG_NOT_CLOSING After deleting deleteZFile()...", "", false, config);
-            // The folder removed here is named from the config file name plus the suffix, not the
-            // TestExtract___Temp folder the passes read from.
+            // The folder removed here is the extract folder prefix plus the suffix, taken relative to
+            // the current directory, while the passes read it from the startup folder.
             var tempFullDir = prefixFile;
 
             WriteToLog(true, "DEBUG_NOT_CLOSING before deleting extract folder...", "", false, config);
