@@ -53,10 +53,10 @@ namespace FileDetector
             // display name.
             this.defaultPrinterTray = p.DefaultPageSettings.PaperSource.RawKind.ToString();
 
-            System.Drawing.Printing.PrinterSettings ad = new System.Drawing.Printing.PrinterSettings();
+            System.Drawing.Printing.PrinterSettings printerSettings = new System.Drawing.Printing.PrinterSettings();
             // A new PrinterSettings starts out pointing at the system default printer, so this
             // gives the default printer's name.
-            this.printerName = ad.PrinterName;
+            this.printerName = printerSettings.PrinterName;
         }
     }// END Class DefaultPrinterSettings
 

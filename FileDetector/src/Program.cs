@@ -445,9 +445,9 @@ namespace FileDetector
         /// check. Indices 1 and 2 always return true. Problems there are reported through a warning
         /// or respectConfigSettings instead of stopping validation.
         /// </summary>
-        public static bool isConvigValueValid(string inputValue, int lineNumber)
+        public static bool isConfigValueValid(string inputValue, int lineNumber)
         {
-            WriteToLog(true, "Now inside isConvigValueValid()", "", false);
+            WriteToLog(true, "Now inside isConfigValueValid()", "", false);
             WriteToLog(true, "inputValue" + inputValue, "", false);
             WriteToLog(true, "lineNumber" + lineNumber, "", false);
 
@@ -729,9 +729,9 @@ namespace FileDetector
                         WriteToLog(true, "correct labelName..." + configSettingsList[lineNumber] + "==" + ConfigSettings.configSettingsLabels[lineNumber], "", false);
                         // The value checked comes from configSettingsValues, not from the line
                         // text matched above.
-                        if (isConvigValueValid(ConfigSettings.configSettingsValues[lineNumber], lineNumber))
+                        if (isConfigValueValid(ConfigSettings.configSettingsValues[lineNumber], lineNumber))
                         {
-                            WriteToLog(true, "correct isConvigValueValid..." + ConfigSettings.configSettingsValues[lineNumber], "", false);
+                            WriteToLog(true, "correct isConfigValueValid..." + ConfigSettings.configSettingsValues[lineNumber], "", false);
                             // An accepted paper-bin value can still have cleared
                             // respectConfigSettings. In that case the warning is shown and
                             // validation continues.
@@ -1065,8 +1065,8 @@ namespace FileDetector
             foreach (var item in dirs)
             {
                 WriteToLog(true, "getting folder: " + item, "", false);
-                string[] filesa = Directory.GetFiles(item);
-                foreach (var file in filesa)
+                string[] folderFiles = Directory.GetFiles(item);
+                foreach (var file in folderFiles)
                 {
                     WriteToLog(true, "Deleting file: " + file, "", false);
                     permanentDeleteOrRecycleBin(false, file);
@@ -1243,10 +1243,10 @@ namespace FileDetector
             string file_reminderinvoicecopy = ConfigSettings.SUMEX_DirSettings + @"\XmlManagers\generalInvoiceRequestManager\GeneralInvoiceRequest450_R_Summary_dt.vpd";
             string vpd_field = "$DOCUMENT_GLOBAL_SHIFT";
             string current = Directory.GetCurrentDirectory();
-            double mm_to_inch_conversion = 56.6933226702;
+            double mm_to_twips_conversion = 56.6933226702;
             WriteToLog(true, "computeShiftDown:" + Convert.ToDecimal(ConfigSettings.EsrPrint_Shift_Down_mmSettings).ToString(), "", false);
-            double computeShiftDown = Math.Round(mm_to_inch_conversion * Convert.ToDouble(ConfigSettings.EsrPrint_Shift_Down_mmSettings), 0);
-            double computeShiftRight = Math.Round(mm_to_inch_conversion * Convert.ToDouble(ConfigSettings.EsrPrint_Shift_Right_mmSettings), 0);
+            double computeShiftDown = Math.Round(mm_to_twips_conversion * Convert.ToDouble(ConfigSettings.EsrPrint_Shift_Down_mmSettings), 0);
+            double computeShiftRight = Math.Round(mm_to_twips_conversion * Convert.ToDouble(ConfigSettings.EsrPrint_Shift_Right_mmSettings), 0);
             WriteToLog(true, "EsrPrint_Shift_Right_mm_Settings: " + ConfigSettings.EsrPrint_Shift_Right_mmSettings, "", false);
             // The files are created empty if missing. A failure is only logged, and the writes
             // below are attempted anyway.
@@ -1392,21 +1392,21 @@ namespace FileDetector
             // The helper receives the settings in this order, and the index comments give each
             // position. A comma inside a value shifts every position after it, since the list is
             // joined with commas.
-            ArrayList confi = new ArrayList();
-            confi.Add(ConfigSettings.LANServerSettings);//0
-            confi.Add(ConfigSettings.LabelPrinterSettings);//1
-            confi.Add(ConfigSettings.OrangePaperBinSettings);//2
-            confi.Add(ConfigSettings.DownloadPathSettings);//3
-            confi.Add(ConfigSettings.LogFileSettings); //4
-            confi.Add(ConfigSettings.DelayInMillisecondsSettings);//5
-            confi.Add(ConfigSettings.WEB_APP_NAMESettings);//6
-            confi.Add(ConfigSettings.SUMEX_DirSettings);//7
-            confi.Add(ConfigSettings.LanguageSettings);//8
-            confi.Add(ConfigSettings.DownloadLinkSettings);//9
-            confi.Add(ConfigSettings.SpecialDelaySettings);//10
-            confi.Add(ConfigSettings.EsrPrint_Shift_Down_mmSettings);//11
-            confi.Add(ConfigSettings.EsrPrint_Shift_Right_mmSettings);//12
-            string command = @"""" + DownloadPathCombined + @"""" + Defaults.argumentSeperator + @"""" + file_name + @"""" + Defaults.argumentSeperator + @"""" + string.Join(",", confi.ToArray()) + @"""" + Defaults.argumentSeperator + @"""" + respectConfigSettings + "\"";
+            ArrayList argumentList = new ArrayList();
+            argumentList.Add(ConfigSettings.LANServerSettings);//0
+            argumentList.Add(ConfigSettings.LabelPrinterSettings);//1
+            argumentList.Add(ConfigSettings.OrangePaperBinSettings);//2
+            argumentList.Add(ConfigSettings.DownloadPathSettings);//3
+            argumentList.Add(ConfigSettings.LogFileSettings); //4
+            argumentList.Add(ConfigSettings.DelayInMillisecondsSettings);//5
+            argumentList.Add(ConfigSettings.WEB_APP_NAMESettings);//6
+            argumentList.Add(ConfigSettings.SUMEX_DirSettings);//7
+            argumentList.Add(ConfigSettings.LanguageSettings);//8
+            argumentList.Add(ConfigSettings.DownloadLinkSettings);//9
+            argumentList.Add(ConfigSettings.SpecialDelaySettings);//10
+            argumentList.Add(ConfigSettings.EsrPrint_Shift_Down_mmSettings);//11
+            argumentList.Add(ConfigSettings.EsrPrint_Shift_Right_mmSettings);//12
+            string command = @"""" + DownloadPathCombined + @"""" + Defaults.argumentSeperator + @"""" + file_name + @"""" + Defaults.argumentSeperator + @"""" + string.Join(",", argumentList.ToArray()) + @"""" + Defaults.argumentSeperator + @"""" + respectConfigSettings + "\"";
             try
             {
                 Process extractor = new Process()
@@ -1527,7 +1527,7 @@ namespace FileDetector
                 foreach (var downloadedFile in possibleWebAppZfiles)
                 {
                     Thread.Sleep(100);
-                    string base64MatchPattern = "";
+                    string typeMatchPattern = "";
                     string zFilePath = Path.Combine(ConfigSettings.DownloadPathSettings, Defaults.ZFilenameWithouExtension + "." + ConfigSettings.WEB_APP_NAMESettings);
                     // While the Z marker file exists in the download folder, B is left out of the
                     // accepted types. No further B package is handed on until the marker is
@@ -1535,24 +1535,24 @@ namespace FileDetector
                     // leftover one is deleted at startup.
                     if (File.Exists(zFilePath))
                     {
-                        base64MatchPattern = "L|F|W|E|G";
+                        typeMatchPattern = "L|F|W|E|G";
                     }
                     else
                     {
-                        base64MatchPattern = "L|F|W|B|E|G";
+                        typeMatchPattern = "L|F|W|B|E|G";
                     }
-                    WriteToLog(true, "(" + base64MatchPattern + ")_([0-9]{3})_([0-9]{2})_(([0-9]{9})_([0-9]{8})|([0-9]{9}_([0-9]{8})\\S+))(\\.)(" + ConfigSettings.WEB_APP_NAMESettings + ")$", "", false);
+                    WriteToLog(true, "(" + typeMatchPattern + ")_([0-9]{3})_([0-9]{2})_(([0-9]{9})_([0-9]{8})|([0-9]{9}_([0-9]{8})\\S+))(\\.)(" + ConfigSettings.WEB_APP_NAMESettings + ")$", "", false);
                     // Besides the type letter and the two version fields, the name must carry nine
                     // digits, an underscore and eight digits. These sit either directly before the
                     // extension or followed by more non-space characters, and the name must end in
                     // .<WEB_APP_NAME>. A name that fails is only logged as a trace entry.
-                    if (Regex.IsMatch(downloadedFile.ToString(), @"(" + base64MatchPattern + @")_([0-9]{3})_([0-9]{2})_(([0-9]{9})_([0-9]{8})|([0-9]{9}_([0-9]{8})\S+))(\.)(" + ConfigSettings.WEB_APP_NAMESettings + ")$"))
+                    if (Regex.IsMatch(downloadedFile.ToString(), @"(" + typeMatchPattern + @")_([0-9]{3})_([0-9]{2})_(([0-9]{9})_([0-9]{8})|([0-9]{9}_([0-9]{8})\S+))(\.)(" + ConfigSettings.WEB_APP_NAMESettings + ")$"))
                     {
                         string[] type = downloadedFile.Name.Split('_');
                         // A file named like the package plus .part in the download folder marks an
                         // unfinished download, and the package is not handed on in this pass.
-                        int recheckZZ = (Directory.GetFiles(ConfigSettings.DownloadPathSettings, (downloadedFile.Name + ".part")).Length);
-                        if (recheckZZ == 0)
+                        int partFileCount = (Directory.GetFiles(ConfigSettings.DownloadPathSettings, (downloadedFile.Name + ".part")).Length);
+                        if (partFileCount == 0)
                         {
                             // The minimum is in bytes, because it is compared with
                             // FileInfo.Length. A W package of 150 bytes is below its 200-byte

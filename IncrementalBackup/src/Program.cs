@@ -217,7 +217,7 @@ namespace IncrementalBackup
                 // Splitting on underscores and expecting exactly four parts means a patient folder
                 // has the form a_b_c_d. For example, "12_X_Y_Z" becomes four parts, while "12_X_Y"
                 // gives three and is skipped.
-                String[] pinfo = dir.Name.Split('_');
+                String[] nameParts = dir.Name.Split('_');
 
                 if (dir.Name == "Calendar")
                 {
@@ -287,7 +287,7 @@ namespace IncrementalBackup
 
                     Application.Exit();
 
-                } else if (pinfo.Count() == 4) // this is a valid patient folder
+                } else if (nameParts.Count() == 4) // this is a valid patient folder
                 {
 
                     WriteToLog(true, "folder is  in correct format: " + dir.Name, "", config);
@@ -398,25 +398,25 @@ namespace IncrementalBackup
                                 // This also searches deeper levels for folders named "_", not only
                                 // the direct "_" child.
                                 var underscoreDir = Directory.GetDirectories(pfolder, "_", SearchOption.AllDirectories);
-                                foreach (string udBir in underscoreDir)
+                                foreach (string underscoreFolder in underscoreDir)
                                 {
-                                    WriteToLog(true, "inside the _ folder" + udBir, "", config);
+                                    WriteToLog(true, "inside the _ folder" + underscoreFolder, "", config);
                                     // Consultation files are matched as C_<id>_*_<date start>_*,
                                     // so any consultation of that patient whose third field is
                                     // that date is removed together with the treatment.
-                                    var consultationFile = Directory.GetFiles(udBir, "C_" + tIdOfPatient + "_*_" + treatmentDateOfPatientExtract[0] + "_*");
+                                    var consultationFile = Directory.GetFiles(underscoreFolder, "C_" + tIdOfPatient + "_*_" + treatmentDateOfPatientExtract[0] + "_*");
                                     WriteToLog(true, "consultation to be deleted:" + "C_" + tIdOfPatient + "_*_" + treatmentDateOfPatientExtract[0] + "_*", "", config);
-                                    foreach (string nn in consultationFile)
+                                    foreach (string fileToDelete in consultationFile)
                                     {
 
                                         try
                                         {
-                                            permanentDeleteOrRecycleBin(false, nn, config);
-                                            WriteToLog(true, "done deleting the patient consultation:" + nn, "", config);
+                                            permanentDeleteOrRecycleBin(false, fileToDelete, config);
+                                            WriteToLog(true, "done deleting the patient consultation:" + fileToDelete, "", config);
                                         }
                                         catch (IOException ioe)
                                         {
-                                            WriteToLog(false, "error deleting patient consultation:" + nn + ioe, "", config);
+                                            WriteToLog(false, "error deleting patient consultation:" + fileToDelete + ioe, "", config);
                                         }
                                     }
                                 }
@@ -441,21 +441,21 @@ namespace IncrementalBackup
                             {
                                 WriteToLog(true, "getting inside the patient folder" + pfolder, "", config);
                                 var underscoreDir = Directory.GetDirectories(pfolder, "_", SearchOption.AllDirectories);
-                                foreach (string udBir in underscoreDir)
+                                foreach (string underscoreFolder in underscoreDir)
                                 {
-                                    WriteToLog(true, "inside the _ folder" + udBir, "", config);
-                                    var ConspatientFile = Directory.GetFiles(udBir, "C_" + cIdOfPatient + "_*_" + consultationIdOfPatient);
+                                    WriteToLog(true, "inside the _ folder" + underscoreFolder, "", config);
+                                    var consultationFiles = Directory.GetFiles(underscoreFolder, "C_" + cIdOfPatient + "_*_" + consultationIdOfPatient);
                                     WriteToLog(true, "consultation to be deleted:" + "C_" + cIdOfPatient + "_*_" + consultationIdOfPatient, "", config);
-                                    foreach (string nn in ConspatientFile)
+                                    foreach (string fileToDelete in consultationFiles)
                                     {
                                         try
                                         {
-                                            permanentDeleteOrRecycleBin(false, nn, config);
-                                            WriteToLog(true, "done deleting the patient consultation:" + nn, "", config);
+                                            permanentDeleteOrRecycleBin(false, fileToDelete, config);
+                                            WriteToLog(true, "done deleting the patient consultation:" + fileToDelete, "", config);
                                         }
                                         catch (IOException ioe)
                                         {
-                                            WriteToLog(false, "error deleting patient consultation:" + nn + ioe, "", config);
+                                            WriteToLog(false, "error deleting patient consultation:" + fileToDelete + ioe, "", config);
                                         }
                                     }
                                 }
@@ -473,17 +473,17 @@ namespace IncrementalBackup
                             // can match several calendar files. If the Calendar folder does not
                             // exist, this throws DirectoryNotFoundException.
                             var calendarFileFound = Directory.GetFiles(calendarFolderLocation, calendarFileLocation);
-                            foreach (string nn in calendarFileFound)
+                            foreach (string fileToDelete in calendarFileFound)
                             {
 
                                 try
                                 {
-                                    permanentDeleteOrRecycleBin(false, nn, config);
-                                    WriteToLog(true, "done deleting the calendar date html:" + nn, "", config);
+                                    permanentDeleteOrRecycleBin(false, fileToDelete, config);
+                                    WriteToLog(true, "done deleting the calendar date html:" + fileToDelete, "", config);
                                 }
                                 catch (IOException ioe)
                                 {
-                                    WriteToLog(false, "error deleting the calendar date html:" + nn + ioe, "", config);
+                                    WriteToLog(false, "error deleting the calendar date html:" + fileToDelete + ioe, "", config);
                                 }
                             }
 
@@ -530,18 +530,18 @@ namespace IncrementalBackup
                 if (dir.Name != "Calendar")
                 {
 
-                    String[] pinfo = dir.Name.Split('_');
-                    if (pinfo.Length == 4)
+                    String[] nameParts = dir.Name.Split('_');
+                    if (nameParts.Length == 4)
                     {
                         //reformat the file name
-                        String newFolderName = pinfo[0] + "_" + pinfo[1] + "_" + pinfo[2] + "_" + pinfo[3];
+                        String newFolderName = nameParts[0] + "_" + nameParts[1] + "_" + nameParts[2] + "_" + nameParts[3];
                         WriteToLog(true, "new folderName" + newFolderName, "", config);
                         newFolderNames.Insert(0, newFolderName);
 
                         // The pattern "12_*_*" matches names that start with the same first field.
                         // If several share folders match, the first one is moved, and later moves
                         // fail because the target exists, which is only logged.
-                        var getFolders = Directory.GetDirectories(config.LANServerSettings, pinfo[0] + "_*_*");
+                        var getFolders = Directory.GetDirectories(config.LANServerSettings, nameParts[0] + "_*_*");
                         foreach (var f in getFolders)
                         {
                             WriteToLog(true, "Directoryfolder: " + f.ToString(), "", config);
@@ -599,7 +599,7 @@ namespace IncrementalBackup
                 {
                     WriteToLog(true, "Patient Folder to add extras...." + patient, "", config);
 
-                    String[] pinfo = Convert.ToString(patient).Split('_');
+                    String[] nameParts = Convert.ToString(patient).Split('_');
                     var files = Directory.GetFiles(local_extras, "*");
 
                     foreach (string file in files)

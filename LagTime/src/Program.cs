@@ -20,27 +20,27 @@ namespace LagTime
                 Environment.Exit(0);
             }
 
-            string[] settings2 = System.IO.File.ReadAllLines(Application.StartupPath +
+            string[] settings = System.IO.File.ReadAllLines(Application.StartupPath +
                                                              "\\config.txt");
 
             // The config must have exactly this many lines. Line index 4 holds the logging flag as
             // the second tab-separated field.
-            int LL2 = 13; //this is also total number of settings (for checking)
-            if (settings2.Length != LL2)
+            int expectedLines = 13; //this is also total number of settings (for checking)
+            if (settings.Length != expectedLines)
             {
                 MessageBox.Show("Invalid data : " + Application.StartupPath + "\\config.txt data. Expected to have " +
-                                LL2 + " lines of settings. Please double check.");
+                                expectedLines + " lines of settings. Please double check.");
                 Environment.Exit(0);
             }
             //splits
             //                                   v         this is the index position
-            string[] vanisher_log2 = settings2[4].Split('\t');
+            string[] logFileLine = settings[4].Split('\t');
             // Quotes are stripped, so "TRUE" and TRUE both enable logging. The comparison ignores
             // case, and "2" also counts as enabled.
-            string toLog = vanisher_log2[1].Replace("\"", "");
+            string toLog = logFileLine[1].Replace("\"", "");
 
             //config data
-            string logfile2 = Path.Combine(Application.StartupPath, "log.txt");
+            string logFile = Path.Combine(Application.StartupPath, "log.txt");
             string timestamp = DateTime.Now.ToString("dd-MM-yyyy HH:mm:ss.fffff");
             // The type only selects the prefix: true gives ">--" and false gives ">>>".
             if (type == true)
@@ -83,7 +83,7 @@ namespace LagTime
                 {
                     try
                     {
-                        System.IO.File.AppendAllText(logfile2, "\r\n" + writeThis + " (no. of tries:" + try_cnt + ")");
+                        System.IO.File.AppendAllText(logFile, "\r\n" + writeThis + " (no. of tries:" + try_cnt + ")");
                         stop = true;
                     }
                     catch

@@ -514,11 +514,10 @@ namespace LocalMSWord
 
 
                     // Placeholder rows start at index 5. This means FolderName itself also becomes
-                    // a placeholder that templates can use. countRow and editedCompleted stay 0
-                    // and 1 and are just the name and value column indexes.
+                    // a placeholder that templates can use.
                     int countFilledColumns = 5;
-                    int countRow = 0;
-                    int editedCompleted = 1;
+                    int nameColumn = 0;
+                    int valueColumn = 1;
                     var csvArrayColumns = new List<string[]>();
                     var unicodeTypesToBeRemove = new List<string[]>();
                     var tempArrayDynamicPlaceHolderNames = new List<string>();
@@ -553,7 +552,7 @@ namespace LocalMSWord
 
                     while (countFilledColumns <= CommandToMSWord.Count() - 1)
                     {
-                        WriteToLog(true, "print(): To be added to csvArrayColumns(before):" + CommandToMSWord[countFilledColumns][editedCompleted], "", config);
+                        WriteToLog(true, "print(): To be added to csvArrayColumns(before):" + CommandToMSWord[countFilledColumns][valueColumn], "", config);
                         // Only for sales documents. An MQuantity value ending in " 1)" turns off
                         // the "Total: " prefix for the MPrice rows that follow, until the next
                         // MQuantity row turns it on again. So each MQuantity row must come before
@@ -561,10 +560,10 @@ namespace LocalMSWord
                         // characters makes Substring throw.
                         if (CommandToMSWord[0][1] == "MEDI_SELL") // MEDI_SELL
                         {
-                            if (CommandToMSWord[countFilledColumns][countRow] == "MQuantity")
+                            if (CommandToMSWord[countFilledColumns][nameColumn] == "MQuantity")
                             {
-                                WriteToLog(true, "print(): get last 3 char in the quantity:" + CommandToMSWord[countFilledColumns][editedCompleted].Substring(CommandToMSWord[countFilledColumns][editedCompleted].Length - 3), "", config);
-                                if (CommandToMSWord[countFilledColumns][editedCompleted].Substring(CommandToMSWord[countFilledColumns][editedCompleted].Length - 3) == " 1)")
+                                WriteToLog(true, "print(): get last 3 char in the quantity:" + CommandToMSWord[countFilledColumns][valueColumn].Substring(CommandToMSWord[countFilledColumns][valueColumn].Length - 3), "", config);
+                                if (CommandToMSWord[countFilledColumns][valueColumn].Substring(CommandToMSWord[countFilledColumns][valueColumn].Length - 3) == " 1)")
                                 {
                                     mQuantityCounting = false;
                                 }
@@ -574,17 +573,17 @@ namespace LocalMSWord
                                 }
                             }
 
-                            if (CommandToMSWord[countFilledColumns][countRow] == "MPrice")
+                            if (CommandToMSWord[countFilledColumns][nameColumn] == "MPrice")
                             {
                                 if (mQuantityCounting)
                                 {
                                     var QuantityWord = TranslatedString(config.LanguageSettings, "Total", "Total", "Total", "Totale", "Всего");
-                                    WriteToLog(true, "print(): adding Total text(before):" + CommandToMSWord[countFilledColumns][editedCompleted], "", config);
+                                    WriteToLog(true, "print(): adding Total text(before):" + CommandToMSWord[countFilledColumns][valueColumn], "", config);
                                     // This rewrites the value inside CommandToMSWord itself. The
                                     // sub-template loop further down therefore also inserts the
                                     // prefixed price, for example "Total: 12.50".
-                                    CommandToMSWord[countFilledColumns][editedCompleted] = QuantityWord + ": " + CommandToMSWord[countFilledColumns][editedCompleted];
-                                    WriteToLog(true, "print(): adding Total text(after):" + CommandToMSWord[countFilledColumns][editedCompleted], "", config);
+                                    CommandToMSWord[countFilledColumns][valueColumn] = QuantityWord + ": " + CommandToMSWord[countFilledColumns][valueColumn];
+                                    WriteToLog(true, "print(): adding Total text(after):" + CommandToMSWord[countFilledColumns][valueColumn], "", config);
                                 }
 
                             }
@@ -593,13 +592,13 @@ namespace LocalMSWord
 
 
                         var tempItems = new string[2];
-                        tempItems[0] = CommandToMSWord[countFilledColumns][countRow];
+                        tempItems[0] = CommandToMSWord[countFilledColumns][nameColumn];
                         // The character ☼ in a value stands for a line break and becomes CRLF
                         // here. Only the csvArrayColumns copy gets the line breaks. The
                         // sub-template loop below inserts the raw value.
-                        tempItems[1] = CommandToMSWord[countFilledColumns][editedCompleted].Replace("☼", "\r\n");
+                        tempItems[1] = CommandToMSWord[countFilledColumns][valueColumn].Replace("☼", "\r\n");
                         csvArrayColumns.Add(tempItems);
-                        csvItemsListOfPlaceHolders.Add(CommandToMSWord[countFilledColumns][countRow]);
+                        csvItemsListOfPlaceHolders.Add(CommandToMSWord[countFilledColumns][nameColumn]);
 
                         countFilledColumns++;
 
@@ -678,8 +677,8 @@ namespace LocalMSWord
 
                             while (countFilledColumns <= CommandToMSWord.Count() - 1)
                             {
-                                WriteToLog(true, "Reading current line: " + CommandToMSWord[countFilledColumns][countRow], "", config);
-                                if (CommandToMSWord[countFilledColumns][countRow] == "MCameraFileName")
+                                WriteToLog(true, "Reading current line: " + CommandToMSWord[countFilledColumns][nameColumn], "", config);
+                                if (CommandToMSWord[countFilledColumns][nameColumn] == "MCameraFileName")
                                 {
                                     // Both camera sub-templates are read fresh for each image. The
                                     // replacements work on that image's own copy, so the
@@ -692,21 +691,21 @@ namespace LocalMSWord
                                     // "word\media\photo1.png". Two photos with the same part
                                     // before the dot therefore collide. File.Move then throws
                                     // because the target already exists.
-                                    var nameBefore = CommandToMSWord[countFilledColumns][editedCompleted].Split('.')[0];
+                                    var nameBefore = CommandToMSWord[countFilledColumns][valueColumn].Split('.')[0];
                                     var tempTemplateRelationshipId = "rId" + nameBefore;
                                     templateLocation = templateLocation.Replace(startTagOfWhatToBeRemoved + "CameraRelationshipID" + endTagOfWhatToBeRemoved, tempTemplateRelationshipId);
                                     imageTexts = imageTexts + (templateLocation.Replace(startTagOfWhatToBeRemoved + "CameraImageName" + endTagOfWhatToBeRemoved, nameBefore + ".png"));
                                     tableStartCellOneText = tableStartCellOneText + (templateToBeForwarded.Replace(startTagOfWhatToBeRemoved + "CameraRelationshipID" + endTagOfWhatToBeRemoved, tempTemplateRelationshipId));
 
-                                    WriteToLog(true, "print(): Moving : " + Path.GetDirectoryName(Path.GetFullPath(fileFromExtracted)) + "\\" + (CommandToMSWord[countFilledColumns][editedCompleted]) + " to " + SYSTEM_FOLDER_TEMP + "\\word\\media\\" + nameBefore + ".png", userID, config);
+                                    WriteToLog(true, "print(): Moving : " + Path.GetDirectoryName(Path.GetFullPath(fileFromExtracted)) + "\\" + (CommandToMSWord[countFilledColumns][valueColumn]) + " to " + SYSTEM_FOLDER_TEMP + "\\word\\media\\" + nameBefore + ".png", userID, config);
                                     // The photo is expected next to the job file, in the job
                                     // file's folder. The file is moved unchanged and only gets the
                                     // .png name. After the move it is no longer in the job folder.
                                     var cameraSourcePath = PathInsideFolder(Path.GetDirectoryName(Path.GetFullPath(fileFromExtracted)) + "\\", Path.GetDirectoryName(Path.GetFullPath(fileFromExtracted))
-                                        + "\\" + (CommandToMSWord[countFilledColumns][editedCompleted]));
+                                        + "\\" + (CommandToMSWord[countFilledColumns][valueColumn]));
                                     var cameraTargetPath = PathInsideFolder(SYSTEM_FOLDER_TEMP + "\\word\\media", SYSTEM_FOLDER_TEMP + "\\word\\media\\" + nameBefore + ".png");
                                     File.Move(cameraSourcePath, cameraTargetPath);
-                                    WriteToLog(true, "print(): DONE Moving : " + Path.GetDirectoryName(Path.GetFullPath(fileFromExtracted)) + "\\" + (CommandToMSWord[countFilledColumns][editedCompleted]) + " to " + SYSTEM_FOLDER_TEMP + "\\word\\media\\" + nameBefore + ".png", userID, config);
+                                    WriteToLog(true, "print(): DONE Moving : " + Path.GetDirectoryName(Path.GetFullPath(fileFromExtracted)) + "\\" + (CommandToMSWord[countFilledColumns][valueColumn]) + " to " + SYSTEM_FOLDER_TEMP + "\\word\\media\\" + nameBefore + ".png", userID, config);
                                 }
                                 countFilledColumns++;
                             }
@@ -751,7 +750,7 @@ namespace LocalMSWord
                             // last one.
                             while (counter <= CommandToMSWord.Count() - 1)
                             {
-                                if (CommandToMSWord[counter][countRow] == "MQuantity")
+                                if (CommandToMSWord[counter][nameColumn] == "MQuantity")
                                 {
                                     countMQuantity++;
                                 }
@@ -760,7 +759,7 @@ namespace LocalMSWord
 
                             while (countFilledColumns <= CommandToMSWord.Count() - 1)
                             {
-                                if (CommandToMSWord[countFilledColumns][countRow] == "MQuantity")
+                                if (CommandToMSWord[countFilledColumns][nameColumn] == "MQuantity")
                                 {
                                     // Each MQuantity row starts a new copy of the one-line
                                     // template. The following rows then replace their %Name% in
@@ -778,16 +777,16 @@ namespace LocalMSWord
 
                                     count2++;
                                 }
-                                WriteToLog(true, startTagOfWhatToBeRemoved + CommandToMSWord[countFilledColumns][countRow] + endTagOfWhatToBeRemoved + "---->" + CommandToMSWord[countFilledColumns][editedCompleted], userID, config);
+                                WriteToLog(true, startTagOfWhatToBeRemoved + CommandToMSWord[countFilledColumns][nameColumn] + endTagOfWhatToBeRemoved + "---->" + CommandToMSWord[countFilledColumns][valueColumn], userID, config);
                                 // String.Replace on the whole accumulated text. If a row name
                                 // appears before the first MQuantity row, it is replaced in
                                 // nothing, because templateForOneSoldLine is still empty.
-                                templateForOneSoldLine = templateForOneSoldLine.Replace(startTagOfWhatToBeRemoved + CommandToMSWord[countFilledColumns][countRow] + endTagOfWhatToBeRemoved, CommandToMSWord[countFilledColumns][editedCompleted]);
+                                templateForOneSoldLine = templateForOneSoldLine.Replace(startTagOfWhatToBeRemoved + CommandToMSWord[countFilledColumns][nameColumn] + endTagOfWhatToBeRemoved, CommandToMSWord[countFilledColumns][valueColumn]);
 
-                                var tempLineString = CommandToMSWord[countFilledColumns][countRow];
+                                var tempLineString = CommandToMSWord[countFilledColumns][nameColumn];
                                 if (!contentFormatType.Contains(tempLineString))
                                 {
-                                    contentFormatType = contentFormatType + "\r\n" + CommandToMSWord[countFilledColumns][countRow] + "\t" + CommandToMSWord[countFilledColumns][editedCompleted];
+                                    contentFormatType = contentFormatType + "\r\n" + CommandToMSWord[countFilledColumns][nameColumn] + "\t" + CommandToMSWord[countFilledColumns][valueColumn];
                                 }
                                 countFilledColumns++;
                             }

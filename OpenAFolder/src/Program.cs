@@ -109,14 +109,14 @@ namespace OpenAFolder
 
         private static void WriteToLog(bool type, String message, String filename, ConfigSettings config)
         {
-            String makerType = "";
+            String markerType = "";
             String log_fn = Path.Combine(Application.StartupPath, "log.txt");
             string formattedDateTime = DateTime.Now.ToString("dd-MM-yyyy HH:mm:ss.fffff");
 
             if (type == true)
-                makerType = ">--";
+                markerType = ">--";
             else
-                makerType = ">>>";
+                markerType = ">>>";
             // An empty filename becomes five spaces; this value is not used in the logged text.
             if (filename == "")
                 filename = "     ";
@@ -131,7 +131,7 @@ namespace OpenAFolder
 
                 bool done = false;
                 int Attempts = 0;
-                string finalString = Convert.ToString(formattedDateTime) + " FOLDER V020       " + makerType + message;
+                string finalString = Convert.ToString(formattedDateTime) + " FOLDER V020       " + markerType + message;
 
                 // The loop retries a failed append up to 10 times, 10 ms apart, so a log file that
                 // stays locked does not hang the program.

@@ -19,16 +19,16 @@ namespace PrintXML
     {
         private static void WriteToLog(bool type, string message, string filename, bool alwaysLog, ConfigSettings config)
         {
-            var Palpha = "";
+            var typeMarker = "";
             string path = Path.Combine(Application.StartupPath, "log.txt");
             var dt = DateTime.Now.ToString("dd-MM-yyyy HH:mm:ss.fffff");
             if (type == true)
             {
-                Palpha = ">--";
+                typeMarker = ">--";
             }
             else
             {
-                Palpha = ">>>";
+                typeMarker = ">>>";
             }
             // An empty filename becomes five spaces, but the filename is not written into the line
             // below.
@@ -52,7 +52,7 @@ namespace PrintXML
                 // attempts failed.
                 bool done = false;
                 int try_num = 0;
-                var ln = Convert.ToString(dt) + " " + "PRNT V111" + "       " + Palpha + message;
+                var ln = Convert.ToString(dt) + " " + "PRNT V111" + "       " + typeMarker + message;
                 while (done == false)
                 {
                     try
