@@ -100,7 +100,7 @@ namespace ExternalLaboratory
                 int RetryCounter = 0;
                 // For example: "05-03-2024 14:07:09.12345 LABOR V003.2nd       >--START OPEN
                 // FOLDER", followed by " no. of tries:0".
-                string writeThis = Convert.ToString(currentTime) + " LABOR V003.2nd       " + logMessage + message;
+                string writeThis = currentTime + " LABOR V003.2nd       " + logMessage + message;
                 do
                 {
                     try
@@ -182,7 +182,7 @@ namespace ExternalLaboratory
                         MessageBox.Show("Error: Moving GDT file " + ex.ToString());
                     }
 
-                    if (File.Exists(Path.Combine(gdt_path, "GDTProcessing.bat")))
+                    if (File.Exists(gdt_bat))
                     {
                         Process p = new Process();
                         p.StartInfo.FileName = gdt_bat;
@@ -198,7 +198,7 @@ namespace ExternalLaboratory
                     }
                     else
                     {
-                        MessageBox.Show("The "+ Path.Combine(gdt_path, "GDTProcessing.bat")+" is not found.");
+                        MessageBox.Show("The "+ gdt_bat+" is not found.");
                     }
                 }
             }

@@ -102,11 +102,11 @@ namespace FileDetector
             string fileDetectorFullVersion = brokenDownFilename[1] + "." + brokenDownFilename[2];
             WriteToLog(true, "previouslyProcessedSubVersion: " + previouslyProcessedSubVersion, "", false);
             WriteToLog(true, "filenameWithoutPath: " + filenameWithoutPath, "", false);
-            WriteToLog(true, "med123FileMainVersion: " + Convert.ToInt32(med123FileMainVersion), "", false);
-            WriteToLog(true, "med123FileSubVersion: " + Convert.ToInt32(med123FileSubVersion), "", false);
+            WriteToLog(true, "med123FileMainVersion: " + med123FileMainVersion, "", false);
+            WriteToLog(true, "med123FileSubVersion: " + med123FileSubVersion, "", false);
             WriteToLog(true, "fileDetectorMainVersion: " + Convert.ToInt32(fileDetectorMainVersion), "", false);
-            WriteToLog(true, "fileDetectorSubVersion: " + Convert.ToInt32(fileDetectorSubVersion), "", false);
-            string detectorVersion = Convert.ToString(fileDetectorMainVersion + "." + fileDetectorSubVersion_);
+            WriteToLog(true, "fileDetectorSubVersion: " + fileDetectorSubVersion, "", false);
+            string detectorVersion = fileDetectorMainVersion + "." + fileDetectorSubVersion_;
             // Any main-version difference, in either direction, ends with the package being
             // deleted and the process exiting after the message.
             if (med123FileMainVersion != Convert.ToInt32(fileDetectorMainVersion))
@@ -125,7 +125,7 @@ namespace FileDetector
                         // console process has no window of its own to own it.
                         MessageBox.Show(errorMessage, " ", MessageBoxButtons.OK, MessageBoxIcon.Information, MessageBoxDefaultButton.Button1, MessageBoxOptions.ServiceNotification);
                         WriteToLog(false, errorMessage, "", true);
-                        previouslyProcessedSubVersion = Convert.ToInt32(med123FileSubVersion);
+                        previouslyProcessedSubVersion = med123FileSubVersion;
                     } 
                 }
                 else //<
@@ -150,14 +150,14 @@ namespace FileDetector
                 WriteToLog(true, "Deleted the non-matched files with webapp extension:" + file,"",false);
                 Environment.Exit(0);
             }
-            else if (med123FileMainVersion == Convert.ToInt32(fileDetectorMainVersion) && med123FileSubVersion < Convert.ToInt32(fileDetectorSubVersion))
+            else if (med123FileMainVersion == Convert.ToInt32(fileDetectorMainVersion) && med123FileSubVersion < fileDetectorSubVersion)
             {
                 
                 // Only the higher-sub branch keeps previouslyProcessedSubVersion set without
                 // exiting, and that value is above the detector's sub version. So this condition
                 // always holds, the process always exits here, and the package stays in the
                 // download folder.
-                if (Convert.ToInt32(previouslyProcessedSubVersion) != med123FileSubVersion)
+                if (previouslyProcessedSubVersion != med123FileSubVersion)
                 {
                     WriteToLog(false, "Vellatro file Subversion is lower than filedetector subversion", "", true);
                     string errorMessage = TranslatedString(Language, "ERROR: The current version of the webapplication expects " + WEB_APP_NAMESettings +".exe V"+fileDetectorFullVersion+". However, you have already installed a higher V"+detectorVersion+". This does not fit together, so please call the support because currently, inside the web application you can still add consultations, but can neither open a patients folder, write a letter, print a medicament label, print a prescription, print a bill, place a laboratory order nor download the automatic backup.", "FEHLER: Die aktuelle Version der Webanwendung erwartet " + WEB_APP_NAMESettings +".exe V"+fileDetectorFullVersion+". Sie haben aber bereits eine höhere V"+detectorVersion+" installiert. Das passt nicht zusammen, also rufen Sie bitte den Support an, denn derzeit können Sie innerhalb der Webanwendung zwar noch Konsultationen hinzufügen, aber weder einen Patientenordner öffnen, einen Brief schreiben, ein Medikamentenetikett drucken, ein Rezept ausdrucken, eine Rechnung drucken, einen Laborauftrag erteilen noch das automatische Backup herunterladen.", "ERREUR: La version actuelle de l'application web attend " + WEB_APP_NAMESettings +".exe V"+fileDetectorFullVersion+". Cependant, vous avez déjà installé une version supérieure V "+detectorVersion+". Cela ne va pas ensemble, veuillez donc appeler le support car actuellement, dans l'application web, vous pouvez toujours ajouter des consultations, mais vous ne pouvez ni ouvrir un dossier de patients, ni écrire une lettre, ni imprimer une étiquette de médicament, ni imprimer une ordonnance, ni imprimer une facture, ni passer une commande de laboratoire, ni télécharger la sauvegarde automatique.", "ERRORE: a versione corrente dell'applicazione web prevede " + WEB_APP_NAMESettings +".exe V"+fileDetectorFullVersion+". Tuttavia, è già stata installata una versione superiore"+detectorVersion+". Questo non è compatibile, quindi si prega di chiamare l'assistenza perché attualmente, all'interno dell'applicazione web è ancora possibile aggiungere consultazioni, ma non è possibile né aprire una cartella di pazienti, né scrivere una lettera, né stampare un'etichetta di medicinali, né stampare una ricetta, né stampare una fattura, né effettuare un ordine di laboratorio, né scaricare il backup automatico.", "ОШИБКА:  Текущая версия веб-приложения ожидает " + WEB_APP_NAMESettings +".exe V"+fileDetectorFullVersion+". Однако вы уже установили более высокую версию V"+detectorVersion+". Это не соответствует друг другу, поэтому, пожалуйста, позвоните в службу поддержки, потому что в настоящее время внутри веб-приложения вы все еще можете добавлять консультации, но не можете открыть папку пациентов, написать письмо, распечатать этикетку лекарства, распечатать рецепт, распечатать счет, разместить заказ лаборатории или загрузить автоматическое резервное копирование.");
@@ -167,17 +167,17 @@ namespace FileDetector
                     Environment.Exit(0);
                 }
             }
-            else if (med123FileMainVersion == Convert.ToInt32(fileDetectorMainVersion) && med123FileSubVersion > Convert.ToInt32(fileDetectorSubVersion))
+            else if (med123FileMainVersion == Convert.ToInt32(fileDetectorMainVersion) && med123FileSubVersion > fileDetectorSubVersion)
             {
                 // Shown once per sub version. Later packages with the same sub version pass
                 // silently and are still handed on by the caller.
-                if (Convert.ToInt32(previouslyProcessedSubVersion) != Convert.ToInt32(med123FileSubVersion))
+                if (previouslyProcessedSubVersion != med123FileSubVersion)
                 {
                     WriteToLog(false, "Vellatro file Subversion is higher than filedetector subversion", "", true);
                     string errorMessage = TranslatedString(Language, "INFO:  The exe programs (" + "V" + detectorVersion + ") installed in your PC work well together with the web application. However, an even better version (V" + fileDetectorFullVersion + ") is ready to be installed in your system. It seems you already downloaded the new Webapp.exe; now you need to install it, by double clicking Webapp.exe.", "HINWEIS: Die auf Ihrem PC installierten exe-Programme (V" + detectorVersion + ") arbeiten gut mit der Webanwendung zusammen. Eine noch bessere Version (V" + fileDetectorFullVersion + ") ist jedoch bereit, in Ihrem System installiert zu werden. Es scheint, dass Sie die neue Webapp.exe bereits heruntergeladen haben; nun müssen Sie sie installieren, indem Sie auf Webapp.exe doppelklicken.", "INFO :  Les programmes exe (" + "V" + detectorVersion + ") installés dans votre PC fonctionnent bien avec l'application web. Cependant, une version encore meilleure (V" + fileDetectorFullVersion + ") est prête à être installée dans votre système. Il semble que vous ayez déjà téléchargé le nouveau Webapp.exe ; vous devez maintenant l'installer, en double-cliquant sur Webapp.exe.", "INFO:  I programmi exe (V" + detectorVersion + ") installati nel vostro PC funzionano bene insieme all'applicazione web. Tuttavia, una versione ancora migliore (V" + fileDetectorFullVersion + ") è pronta per essere installata nel vostro sistema. Sembra che abbiate già scaricato il nuovo Webapp.exe; ora dovete installarlo, facendo doppio clic su Webapp.exe.", "ИНФО:  Программы exe (V" + detectorVersion + "), установленные на вашем компьютере, хорошо работают вместе с веб-приложением. Тем не менее, еще лучшая версия (V" + fileDetectorFullVersion + ") готова к установке в вашу систему. Похоже, что вы уже скачали новый Webapp.exe; теперь вам нужно установить его, дважды щелкнув Webapp.exe.");
                     MessageBox.Show(errorMessage, " ", MessageBoxButtons.OK, MessageBoxIcon.Information, MessageBoxDefaultButton.Button1, MessageBoxOptions.ServiceNotification);
                     WriteToLog(false, errorMessage, "", true);
-                    previouslyProcessedSubVersion = Convert.ToInt32(med123FileSubVersion);
+                    previouslyProcessedSubVersion = med123FileSubVersion;
                 }
             }
             else
@@ -873,7 +873,7 @@ namespace FileDetector
                     }
                     bool logged = false;
                     int logRetryAttempts = 0;
-                    string logMessage = (Convert.ToString(currentDateTime) + Defaults.filedetectorVersion + "      " + Type + message);
+                    string logMessage = (currentDateTime + Defaults.filedetectorVersion + "      " + Type + message);
                     string logRetryAttemptsLog = "";
                     // Retries a failed append up to 10 times, 10 ms apart, so a log file that stays
                     // locked or unwritable does not hang the program. From the second try on,
@@ -1245,8 +1245,8 @@ namespace FileDetector
             string current = Directory.GetCurrentDirectory();
             double mm_to_twips_conversion = 56.6933226702;
             WriteToLog(true, "computeShiftDown:" + Convert.ToDecimal(ConfigSettings.EsrPrint_Shift_Down_mmSettings).ToString(), "", false);
-            double computeShiftDown = Math.Round(mm_to_twips_conversion * Convert.ToDouble(ConfigSettings.EsrPrint_Shift_Down_mmSettings), 0);
-            double computeShiftRight = Math.Round(mm_to_twips_conversion * Convert.ToDouble(ConfigSettings.EsrPrint_Shift_Right_mmSettings), 0);
+            double computeShiftDown = Math.Round(mm_to_twips_conversion * ConfigSettings.EsrPrint_Shift_Down_mmSettings, 0);
+            double computeShiftRight = Math.Round(mm_to_twips_conversion * ConfigSettings.EsrPrint_Shift_Right_mmSettings, 0);
             WriteToLog(true, "EsrPrint_Shift_Right_mm_Settings: " + ConfigSettings.EsrPrint_Shift_Right_mmSettings, "", false);
             // The files are created empty if missing. A failure is only logged, and the writes
             // below are attempted anyway.
@@ -1557,7 +1557,7 @@ namespace FileDetector
                             // The minimum is in bytes, because it is compared with
                             // FileInfo.Length. A W package of 150 bytes is below its 200-byte
                             // minimum and is not handed on.
-                            Int64 minimumFileSize = Convert.ToInt32(getMinimumFileSize(type[0]));
+                            Int64 minimumFileSize = getMinimumFileSize(type[0]);
                             Int64 firstlengthOfFile = downloadedFile.Length;
 
                             WriteToLog(true, "file:" + downloadedFile + "---- filesize:" + firstlengthOfFile, "", false);

@@ -151,7 +151,7 @@ namespace IncrementalBackup
                 int tries = 0;
                 // "V024" is fixed in every log line. Change it here if the version marker needs to
                 // change.
-                String content = Convert.ToString(dt) + " INCR V024       " + typeS + message;
+                String content = dt + " INCR V024       " + typeS + message;
                 // The loop retries a failed append up to 10 times, 10 ms apart, so a locked or
                 // unwritable log file does not block the caller. The try count is only written
                 // into the line that finally succeeds.
@@ -599,7 +599,7 @@ namespace IncrementalBackup
                 {
                     WriteToLog(true, "Patient Folder to add extras...." + patient, "", config);
 
-                    String[] nameParts = Convert.ToString(patient).Split('_');
+                    String[] nameParts = patient.Split('_');
                     var files = Directory.GetFiles(local_extras, "*");
 
                     foreach (string file in files)

@@ -76,7 +76,7 @@ namespace LagTime
                 // Each entry starts on a new line because the line break is written before the
                 // text, so the file never ends with a line break. The format is "dd-MM-yyyy
                 // HH:mm:ss.fffff MAIN V066 >--message (no. of tries:N)".
-                string writeThis = Convert.ToString(timestamp) + " MAIN V066       " + toprint + message;
+                string writeThis = timestamp + " MAIN V066       " + toprint + message;
                 // Retries a failed append up to 10 times, 10 ms apart, so a file that stays
                 // locked or unwritable does not hang the program.
                 do
@@ -105,8 +105,6 @@ namespace LagTime
 
         static void Main(string[] args)
         {
-            Random index = new Random();
-
             WriteToLog(true, "L.exe has started", "", false);
 
             var t = 180;

@@ -18,8 +18,8 @@ namespace LocalMSWord
     {
         /// <summary>
         /// Appends one line to log.txt next to the executable, only when the log setting is "TRUE"
-        /// or "2". It retries with no pause until the append succeeds, so a locked log file blocks
-        /// the caller. Each retry adds its attempt count to the line.
+        /// or "2". A failed append is retried up to 10 times, 10 ms apart; each retry adds its
+        /// attempt count to the line.
         /// </summary>
         public static void WriteToLog(bool type, string message, string filename, ConfigSettings config)
         {
@@ -49,7 +49,7 @@ namespace LocalMSWord
 
                 bool writtenSucceeded = false;
                 int counter = 0;
-                string keepValueOfMessage = (Convert.ToString(logMessage)) + " WORD V080       " + typeMessage + message; ;
+                string keepValueOfMessage = logMessage + " WORD V080       " + typeMessage + message;
                 string retryMessage = "";
                 do
                 {
@@ -345,8 +345,6 @@ namespace LocalMSWord
                 PathTemplateToBeCopied = PathInsideFolder(config.LANServerSettings, config.LANServerSettings + "\\" + CommandToMSWord[0][1] + ".docx");
                 WriteToLog(true, "print(): LAN_ServerTEmplateToBeCopied: " + PathTemplateToBeCopied, userID, config);
 
-                Random random = new Random();
-                random.Next(100000, 999999);
                 // The temporary extract folder lives inside the patient folder and is unique per
                 // run through the number from the command line. For example, PatientsDirectoryPath
                 // "...\12345_Muster\" and number "4821" give "...\12345_Muster\SYSTEM4821".

@@ -107,7 +107,7 @@ namespace O
                 bool done = false;
                 int TryCounter = 0;
 
-                string Complete_Message = Convert.ToString(DateNow) + " " + "DEFAULT" + " V001" + "       " + TypeString + message;
+                string Complete_Message = DateNow + " " + "DEFAULT" + " V001" + "       " + TypeString + message;
 
                 // Retries a failed append up to 10 times, 10 ms apart, so a log file held by another
                 // process delays the call rather than losing the entry, and one that stays

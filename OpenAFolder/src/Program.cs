@@ -131,7 +131,7 @@ namespace OpenAFolder
 
                 bool done = false;
                 int Attempts = 0;
-                string finalString = Convert.ToString(formattedDateTime) + " FOLDER V020       " + markerType + message;
+                string finalString = formattedDateTime + " FOLDER V020       " + markerType + message;
 
                 // The loop retries a failed append up to 10 times, 10 ms apart, so a log file that
                 // stays locked does not hang the program.
@@ -358,9 +358,6 @@ namespace OpenAFolder
                     "ATTENZIONE: Il paziente si è sposato e ha cambiato nome ?: Ora purtroppo ci sono diverse cartelle con il numero paziente " + firstLine[1].Remove(5) + ". Si prega di unire queste cartelle.",
                     "ПРЕДУПРЕЖДЕНИЕ: Пациент женился и сменил имя: К сожалению, теперь есть несколько папок с номером пациента " + firstLine[1].Remove(5) + ", пожалуйста, объедините эти папки."), // ru
                     "Prompt", MessageBoxButtons.OK, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button1, MessageBoxOptions.DefaultDesktopOnly);
-                if (Directory.Exists(Path.Combine(config.LANServerSettings, firstLine[1])))
-                {
-                }
             }
             else if (!Directory.Exists(Path.Combine(config.LANServerSettings, firstLine[1])))
             {

@@ -242,7 +242,7 @@ namespace UnzipWebappFile
                 }
                 bool done = false;
                 int i = 0;
-                string stringToLog = Convert.ToString(NowStr) + " UNZIP V011 [" + config.ThreadNumber + "]      " + symbols + message;
+                string stringToLog = NowStr + " UNZIP V011 [" + config.ThreadNumber + "]      " + symbols + message;
                 string retrying = "";
                 // Retries a failed append up to 10 times, 10 ms apart, so a log file that stays
                 // locked does not hang the program.

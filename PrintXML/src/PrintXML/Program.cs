@@ -52,7 +52,7 @@ namespace PrintXML
                 // attempts failed.
                 bool done = false;
                 int try_num = 0;
-                var ln = Convert.ToString(dt) + " " + "PRNT V111" + "       " + typeMarker + message;
+                var ln = dt + " " + "PRNT V111" + "       " + typeMarker + message;
                 while (done == false)
                 {
                     try
@@ -222,7 +222,6 @@ namespace PrintXML
         /// </summary>
         public static void deleteZFile(ConfigSettings config) 
         {
-            String DownloadPathSettingsDir = Directory.GetCurrentDirectory();
             string zFilePath = Path.Combine(config.DownloadPathSettings, Defaults.ZFilenameWithouExtension + "." + config.WEB_APP_NAMESettings);
 
             bool done = false;
@@ -791,7 +790,6 @@ namespace PrintXML
         /// on it.
         /// </summary>
         public static void ErrorMessageForSupressingError(ConfigSettings config) {
-            String DownloadPathSettingsDir = Directory.GetCurrentDirectory();
              DialogResult result = MessageBox.Show(TranslatedString(config.LanguageSettings, "WARNING: Sorry, at the moment I cannot print this invoice (or these invoices) or display it on the screen. Please try again.", "WARNUNG: Entschuldigung, ich kann im Moment diese Rechnung (oder diese Rechnungen) nicht drucken respektive auf dem Bildschirm anzeigen. Bitte versuchen Sie es nochmals.", "AVERTISSEMENT: Désolé, pour le moment je ne peux pas imprimer cette facture (ou ces factures) ou l'afficher à l'écran. Veuillez réessayer.", "ATTENZIONE: Mi dispiace, al momento non posso stampare questa fattura (o queste fatture) o visualizzarla sullo schermo. Per favore, riprovaci di nuovo.", "ПРЕДУПРЕЖДЕНИЕ: К сожалению, в данный момент я не могу распечатать этот счет (или эти счета) или отобразить его на экране. Пожалуйста, попробуйте еще раз."), " ",
                MessageBoxButtons.OK, MessageBoxIcon.Asterisk,
                         MessageBoxDefaultButton.Button1, MessageBoxOptions.ServiceNotification);
@@ -1058,10 +1056,9 @@ namespace PrintXML
                         if (printLocalPrinter == true)
                         {
                             if (alreadyShownThePopUp == false) {
-                                // PrintPreview == 0 compares the enum's numeric value; the prompt
-                                // only shows for real prints, and setting the flag inside this
-                                // branch means a preview never suppresses a later prompt.
-                                if (PrintPreview == 0) {
+                                // The prompt only shows for real prints, and setting the flag inside
+                                // this branch means a preview never suppresses a later prompt.
+                                if (PrintPreview == YesNoType.enNo) {
                                     DialogResult result = MessageBox.Show(TranslatedString(config.LanguageSettings, "INFO: Please place the pre-perforated deposit slip paper for " + Convert.ToString(totalTGBills) + " invoices into the printer and press THEN the key <ENTER/OK>.", "HINWEIS: Bitte legen Sie das vorperforierte Einzahlungsscheinpapier für " + Convert.ToString(totalTGBills) + " Rechnungen in den Drucker und drücken Sie DANACH die Taste <ENTER/OK>.", "INFO: Veuillez placer le papier de bordereau de dépôt pré-perforé pour " + Convert.ToString(totalTGBills) + " factures dans l'imprimante et appuyez ensuite sur la touche <ENTER/OK>.", "INFO: Si prega di inserire la carta preforata per " + Convert.ToString(totalTGBills) + " fatture e premere il tasto <ENTER/OK>.", "ИНФО: Пожалуйста, поместите предварительно перфорированную бумагу для " + Convert.ToString(totalTGBills) + " счетов в принтер и нажмите клавишу <ENTER/OK>."), " ",
                                         MessageBoxButtons.OK, MessageBoxIcon.Asterisk,
                                         MessageBoxDefaultButton.Button1, MessageBoxOptions.ServiceNotification);
@@ -1093,7 +1090,7 @@ namespace PrintXML
                         if (printLocalPrinter == true)
                         {
                             if (alreadyShownThePopUp == false) {
-                                if (PrintPreview == 0) {
+                                if (PrintPreview == YesNoType.enNo) {
                                     DialogResult result = MessageBox.Show(TranslatedString(config.LanguageSettings, "INFO: The deposit slips are now all printed, please switch back to the white normal paper, for the recovery slips and TP invoices, and THEN press the <ENTER/OK> key.", "HINWEIS: Die Einzahlungsscheine sind nun alle gedruckt, bitte wechselt Sie wieder zum weissen normalen Papier zurück, für die Rückforderungsbelege und TP-Rechnungen, und drücken Sie DANACH die Taste <ENTER/OK>.", "INFO: Les bulletins de versement sont maintenant tous imprimés, veuillez revenir au papier blanc normal, pour les justificatifs de demande de remboursement et les factures TP, et appuyez ensuite sur la touche <ENTER/OK>.", "INFO: I bollettini di pagamento sono ora tutti stampati, si prega di tornare alla carta comune bianca per i bollettini di recupero e le fatture TP, e poi premere il tasto <ENTER/OK>.", "ИНФО: Теперь все платежные чеки напечатаны, пожалуйста, переключитесь обратно на белую обычную бумагу для чеков восстановления и счетов-фактур TP, а затем нажмите клавишу <ENTER/OK>.."), " ",
                                     MessageBoxButtons.OK, MessageBoxIcon.Asterisk,
                                             MessageBoxDefaultButton.Button1, MessageBoxOptions.ServiceNotification);
@@ -1159,7 +1156,7 @@ namespace PrintXML
                     WriteToLog(true, " using the orange paper tray", "", false, config);
                     // With a separate tray the orange part is never shown in preview; only the
                     // detail is.
-                    if (PrintPreview == 0)
+                    if (PrintPreview == YesNoType.enNo)
                     {
                         if (printLocalPrinter == true)
                         {
@@ -1338,7 +1335,7 @@ namespace PrintXML
                         int totalTGBills = countTGBills(inputfile, config.LANServerSettings, secondrandomNumber, config);
                         if (totalTGBills > 0)
                         {
-                            printOrangePart(inputfile, System.Convert.ToInt32(totalTGBills), PrinterSettings.PrinterTray, config.LANServerSettings, secondrandomNumber, config);
+                            printOrangePart(inputfile, totalTGBills, PrinterSettings.PrinterTray, config.LANServerSettings, secondrandomNumber, config);
                             printWhitePart(inputfile, PrinterSettings.PrinterTray, config.LANServerSettings, secondrandomNumber, config);
                         }
                         else
@@ -1350,7 +1347,7 @@ namespace PrintXML
                     else if (config.OrangePaperBinSettings == "*")
                     {
                         MessageBox.Show("You are here in the *");
-                        printOrangeAndWhiteParts(inputfile, PrinterSettings.DefaultPrinterBin.ToString(), config.LANServerSettings, secondrandomNumber, config); ;
+                        printOrangeAndWhiteParts(inputfile, PrinterSettings.DefaultPrinterBin.ToString(), config.LANServerSettings, secondrandomNumber, config);
                     }
                     else
                     {
@@ -1361,12 +1358,12 @@ namespace PrintXML
                             // tray; any non-empty value selects the multi-tray branch in
                             // PrintBill.
                             string TrayResult = checkPrinterTray(config.OrangePaperBinSettings, ref PrinterSettings.PaperBins, false, config);
-                            printOrangeAndWhiteParts(inputfile, TrayResult, config.LANServerSettings, secondrandomNumber, config); ;
+                            printOrangeAndWhiteParts(inputfile, TrayResult, config.LANServerSettings, secondrandomNumber, config);
 
                         }
                         else
                         {
-                            printOrangeAndWhiteParts(inputfile, PrinterSettings.DefaultPrinterBin.ToString(), config.LANServerSettings, secondrandomNumber, config); ;
+                            printOrangeAndWhiteParts(inputfile, PrinterSettings.DefaultPrinterBin.ToString(), config.LANServerSettings, secondrandomNumber, config);
                         }
                     }
                 }
