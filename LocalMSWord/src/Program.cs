@@ -499,7 +499,7 @@ namespace LocalMSWord
                     string document4XmlHeaderContent = "";
                     string document5XmlFooterContent = "";
                     string document6XmlFooterContent = "";
-                    string document7XmlFooterlContent = "";
+                    string document7XmlFooterContent = "";
                     // document.xml and document.xml.rels must exist in the extracted package.
                     // ReadAllText throws if they are missing. Headers and footers are optional and
                     // stay empty strings when absent. Empty strings pass through the replacements
@@ -544,7 +544,7 @@ namespace LocalMSWord
                     }
                     if (System.IO.File.Exists(document7XmlFooter))
                     {
-                        document7XmlFooterlContent = File.ReadAllText(document7XmlFooter);
+                        document7XmlFooterContent = File.ReadAllText(document7XmlFooter);
                     }
                     System.Threading.Thread.Sleep(config.DelayInMillisecondsSettings);
 
@@ -812,7 +812,7 @@ namespace LocalMSWord
                     matchCountREGEX = matchCountREGEX + Regex.Matches(document4XmlHeaderContent, rgx2).Count;
                     matchCountREGEX = matchCountREGEX + Regex.Matches(document5XmlFooterContent, rgx2).Count;
                     matchCountREGEX = matchCountREGEX + Regex.Matches(document6XmlFooterContent, rgx2).Count;
-                    matchCountREGEX = matchCountREGEX + Regex.Matches(document7XmlFooterlContent, rgx2).Count;
+                    matchCountREGEX = matchCountREGEX + Regex.Matches(document7XmlFooterContent, rgx2).Count;
 
 
 
@@ -830,7 +830,7 @@ namespace LocalMSWord
                     document4XmlHeaderContent = Regex.Replace(document4XmlHeaderContent, rgx2, @"$1$4$7");
                     document5XmlFooterContent = Regex.Replace(document5XmlFooterContent, rgx2, @"$1$4$7");
                     document6XmlFooterContent = Regex.Replace(document6XmlFooterContent, rgx2, @"$1$4$7");
-                    document7XmlFooterlContent = Regex.Replace(document7XmlFooterlContent, rgx2, @"$1$4$7");
+                    document7XmlFooterContent = Regex.Replace(document7XmlFooterContent, rgx2, @"$1$4$7");
 
 
                     WriteToLog(true, "print(): Accessing xmltext to get characters", userID, config);
@@ -853,7 +853,7 @@ namespace LocalMSWord
                     document4XmlHeaderContent = checkMatchedPlaceHolder(rgx, document4XmlHeaderContent, title, csvArrayColumns);
                     document5XmlFooterContent = checkMatchedPlaceHolder(rgx, document5XmlFooterContent, title, csvArrayColumns);
                     document6XmlFooterContent = checkMatchedPlaceHolder(rgx, document6XmlFooterContent, title, csvArrayColumns);
-                    document7XmlFooterlContent = checkMatchedPlaceHolder(rgx, document7XmlFooterlContent, title, csvArrayColumns);
+                    document7XmlFooterContent = checkMatchedPlaceHolder(rgx, document7XmlFooterContent, title, csvArrayColumns);
 
 
 
@@ -923,7 +923,7 @@ namespace LocalMSWord
                     {
                         WriteToLog(true, "print(): writing the texts inside the footer3xml file with the replaced values", userID, config);
                         File.Create(document7XmlFooter).Close();
-                        File.WriteAllText(document7XmlFooter, document7XmlFooterlContent);
+                        File.WriteAllText(document7XmlFooter, document7XmlFooterContent);
                         WriteToLog(true, "print(): DONE writing the texts inside the footer3xml file with the replaced values", userID, config);
 
 
@@ -989,7 +989,7 @@ namespace LocalMSWord
 
                     System.Threading.Thread.Sleep(config.DelayInMillisecondsSettings);
                     #region create the directory of the patient if not exisitng, then get the next letter number
-                    string fourtyFiveCharCounter = "";
+                    string letterNumberSuffix = "";
                     int tempIntCounter = 1;
                     int maxValue = 0;
 
@@ -1007,9 +1007,9 @@ namespace LocalMSWord
 
                         foreach (var file in allFiles)
                         {
-                            fourtyFiveCharCounter = Path.GetFileName(file).Substring(CommandToMSWord[0][1].Length + 1);
-                            fourtyFiveCharCounter = fourtyFiveCharCounter.Substring(0, 3);
-                            int.TryParse(fourtyFiveCharCounter, out tempIntCounter);
+                            letterNumberSuffix = Path.GetFileName(file).Substring(CommandToMSWord[0][1].Length + 1);
+                            letterNumberSuffix = letterNumberSuffix.Substring(0, 3);
+                            int.TryParse(letterNumberSuffix, out tempIntCounter);
                             maxValue = Math.Max(maxValue, tempIntCounter);
                         }
 
@@ -1027,20 +1027,20 @@ namespace LocalMSWord
                     int countNumber = maxValue + 1;
                     if (countNumber <= 9)
                     {
-                        fourtyFiveCharCounter = "_00" + Convert.ToString(countNumber);
+                        letterNumberSuffix = "_00" + Convert.ToString(countNumber);
                     }
                     if (countNumber >= 10 && countNumber <= 99)
                     {
-                        fourtyFiveCharCounter = "_0" + Convert.ToString(countNumber);
+                        letterNumberSuffix = "_0" + Convert.ToString(countNumber);
                     }
                     if (countNumber >= 100 && countNumber <= 999)
                     {
-                        fourtyFiveCharCounter = "_" + Convert.ToString(countNumber);
+                        letterNumberSuffix = "_" + Convert.ToString(countNumber);
                     }
                     System.Threading.Thread.Sleep(config.DelayInMillisecondsSettings);
                     #endregion create the directory of the patient if not exisitng, then get the next letter number
 
-                    string letterName = CommandToMSWord[0][1] + fourtyFiveCharCounter;
+                    string letterName = CommandToMSWord[0][1] + letterNumberSuffix;
                     WriteToLog(true, "print(): path+filename of the patientLetter:", userID, config);
 
                     string documentWithEditedInfoToBeSaveAsDocxInsteadOfZipRename2 = "";

@@ -269,8 +269,8 @@ namespace PrintXML
         /// </summary>
         public static YesNoType checkBillForPrintPreview(string[] inputfile, String pathDirectory, String secondrandomNumber, ref YesNoType PrintPreview) {
             var tempDir = Application.StartupPath + "\\TestExtract___Temp" + secondrandomNumber;
-            string[] countXMLFilesInLANServer = Directory.GetFiles(@tempDir, "*.xml").OrderBy(name => name, StringComparer.OrdinalIgnoreCase).ToArray();
-            foreach (var sFile in countXMLFilesInLANServer)
+            string[] xmlFiles = Directory.GetFiles(@tempDir, "*.xml").OrderBy(name => name, StringComparer.OrdinalIgnoreCase).ToArray();
+            foreach (var sFile in xmlFiles)
             {
                 //Process all file names one at a time.
                 inputfile = new[] { sFile.ToString() };
@@ -451,10 +451,10 @@ namespace PrintXML
             int totalTGBills = 0;
             int totalProcessedBills = 0;
             var tempDir = Application.StartupPath + "\\TestExtract___Temp" + secondrandomNumber;
-            string[] countXMLFilesInLANServer = Directory.GetFiles(@tempDir, "*.xml");
+            string[] xmlFiles = Directory.GetFiles(@tempDir, "*.xml");
 
-            WriteToLog(true, "Total XML bills:" + Convert.ToString((countXMLFilesInLANServer.Length)), "", (countXMLFilesInLANServer.Length > 1), config);
-            foreach (var sFile in countXMLFilesInLANServer)
+            WriteToLog(true, "Total XML bills:" + Convert.ToString((xmlFiles.Length)), "", (xmlFiles.Length > 1), config);
+            foreach (var sFile in xmlFiles)
             {
                 totalProcessedBills = totalProcessedBills + 1; 
                 //Process all file names one at a time.
@@ -498,7 +498,7 @@ namespace PrintXML
                     totalTGBills = totalTGBills + 1;
                 }
             }
-            WriteToLog(true, "Total processed XML bills:" + totalProcessedBills.ToString(), "", (countXMLFilesInLANServer.Length > 1), config);
+            WriteToLog(true, "Total processed XML bills:" + totalProcessedBills.ToString(), "", (xmlFiles.Length > 1), config);
             return totalTGBills;
         }
 
@@ -510,9 +510,9 @@ namespace PrintXML
         public static void printOrangePart(string[] inputfile, int totalTGBills, String paperTray, String pathDirectory, String secondrandomNumber, ConfigSettings config) {
             var bstrEAN = "";
             var tempDir = Application.StartupPath + "\\TestExtract___Temp" + secondrandomNumber;
-            string[] countXMLFilesInLANServer = Directory.GetFiles(@tempDir, "*.xml");
+            string[] xmlFiles = Directory.GetFiles(@tempDir, "*.xml");
             var alreadyShownThePopUp = false;
-            foreach (var sFile in countXMLFilesInLANServer)
+            foreach (var sFile in xmlFiles)
             {
                 WriteToLog(true, "printOrangePart file being processed: " + sFile.ToString(), "", false, config);
                 //Process all file names one at a time.
@@ -556,9 +556,9 @@ namespace PrintXML
             WriteToLog(true, "DEBUG_NOT_CLOSING inside printWhitePart()...", "", false, config);
             var bstrEAN = "";
             var tempDir = Application.StartupPath + "\\TestExtract___Temp" + secondrandomNumber;
-            string[] countXMLFilesInLANServer = Directory.GetFiles(@tempDir, "*.xml");
+            string[] xmlFiles = Directory.GetFiles(@tempDir, "*.xml");
             var alreadyShownThePopUp = false;
-            foreach (var sFile in countXMLFilesInLANServer)
+            foreach (var sFile in xmlFiles)
             {
                 //Process all file names one at a time.
                 inputfile = new[] { sFile.ToString() };
@@ -644,9 +644,9 @@ namespace PrintXML
             WriteToLog(true, "current function we are in: printOrangeAndWhiteParts", "", false, config);
             var bstrEAN = "";
             var tempDir = Application.StartupPath + "\\TestExtract___Temp" + secondrandomNumber;
-            string[] countXMLFilesInLANServer = Directory.GetFiles(@tempDir, "*.xml");
+            string[] xmlFiles = Directory.GetFiles(@tempDir, "*.xml");
             var alreadyShownThePopUp = true;
-            foreach (var sFile in countXMLFilesInLANServer)
+            foreach (var sFile in xmlFiles)
             {
                 //Process all file names one at a time.
                 inputfile = new[] { sFile.ToString() };
