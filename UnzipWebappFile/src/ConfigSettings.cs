@@ -28,8 +28,6 @@ namespace UnzipWebappFile
         #endregion
         public ConfigSettings(string configData)
         {
-            Random r = new Random();
-            int key = r.Next(10000, 99999);
             // A value containing a comma shifts every later field; fewer than 13 parts throws
             // IndexOutOfRangeException here.
             configSettings = configData.Split(',');
@@ -50,7 +48,7 @@ namespace UnzipWebappFile
             EsrPrint_Shift_Right_mmSettings = Convert.ToDouble(configSettings[12]);
             // ThreadNumber is a random five-digit tag (10000 to 99998) used only to tell apart log
             // lines from concurrent runs.
-            ThreadNumber = key;
+            ThreadNumber = new Random().Next(10000, 99999);
         }
     }
 }

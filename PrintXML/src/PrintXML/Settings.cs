@@ -64,10 +64,10 @@ namespace PrintXML
 			// Convert.ToInt32 throws FormatException on non-numeric text; surrounding spaces are
 			// tolerated.
 			DelayInMillisecondsSettings = Convert.ToInt32(configSettings[5]);
-			WEB_APP_NAMESettings = (configSettings[6]);
-			SUMEX_DirSettings = (configSettings[7]);
-			LanguageSettings = (configSettings[8]);
-			DownloadLinkSettings = (configSettings[9]);
+			WEB_APP_NAMESettings = configSettings[6];
+			SUMEX_DirSettings = configSettings[7];
+			LanguageSettings = configSettings[8];
+			DownloadLinkSettings = configSettings[9];
 			SpecialDelaySettings = Convert.ToInt32(configSettings[10]);
 			EsrPrint_Shift_Down_mmSettings = Convert.ToDouble(configSettings[11]);
 			EsrPrint_Shift_Right_mmSettings = Convert.ToDouble(configSettings[12]);
