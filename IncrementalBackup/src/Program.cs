@@ -633,10 +633,10 @@ namespace IncrementalBackup
             }
         }
         /// <summary>
-        /// The arguments are the extract folder prefix, the second random number, the comma-separated
-        /// config string and the respectConfigSettings flag. Fewer than four arguments throw IndexOutOfRangeException
-        /// before anything is logged. args[3] must be "True" or "False", or Convert.ToBoolean
-        /// throws.
+        /// The arguments are the extract folder prefix, the second random number, the
+        /// comma-separated config string and the respectConfigSettings flag. Fewer than four
+        /// arguments throw IndexOutOfRangeException before anything is logged. args[3] must be
+        /// "True" or "False", or Convert.ToBoolean throws.
         /// </summary>
         static void Main(string[] args)
         {

@@ -1401,10 +1401,10 @@ namespace LocalMSWord
 
         /// <summary>
         /// Entry point. Expected arguments: 0 is the job folder prefix, 1 is a number appended to
-        /// that prefix, 2 is the comma-separated settings, and 3 must parse as a boolean. Convert.ToBoolean
-        /// throws on any other text. Missing arguments throw IndexOutOfRangeException before the
-        /// unhandled-exception handler below is attached, so such a start fails without a message
-        /// box.
+        /// that prefix, 2 is the comma-separated settings, and 3 must parse as a boolean.
+        /// Convert.ToBoolean throws on any other text. Missing arguments throw
+        /// IndexOutOfRangeException before the unhandled-exception handler below is attached, so
+        /// such a start fails without a message box.
         /// </summary>
         private static void Main(string[] args)
         {

@@ -518,7 +518,7 @@ namespace UnzipWebappFile
             String fileFrom = Path.Combine(new string[] { ConfigSettingsObject.DownloadPathSettings + "\\" + packageFileName });
             // The archive name needs at least five underscore-separated parts; parts 0 and 4 form
             // the new name.
-            String[] packageNameParts = packageFileName.ToString().Split('_');
+            String[] packageNameParts = packageFileName.Split('_');
             String fileTo = Path.Combine(new string[] { fileFrom });
             WriteToLog(true, "SUCCEEDED: running " + ConfigSettingsObject.WEB_APP_NAMESettings + "_U.exe", "", ConfigSettingsObject);
             string newFile = Path.Combine(ConfigSettingsObject.DownloadPathSettings, packageNameParts[0] + "_" + packageNameParts[4]);

@@ -1237,9 +1237,9 @@ namespace PrintXML
             
         
         /// <summary>
-        /// Arguments: extract folder prefix, extract folder suffix, the comma-separated settings, and
-        /// "true"/"false" for the configured tray lookup. Fewer than four arguments or a non-boolean fourth
-        /// throws before the handler below is installed.
+        /// Arguments: extract folder prefix, extract folder suffix, the comma-separated settings,
+        /// and "true"/"false" for the configured tray lookup. Fewer than four arguments or a
+        /// non-boolean fourth throws before the handler below is installed.
         /// </summary>
         static void Main(String[] args)
         {
